@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+// ReSharper disable once CheckNamespace
+namespace Bribevan {
+	/// <summary>
+	/// 占位类
+	/// </summary>
+	public class EmptyClass {
+
+	}
+
+}
