@@ -1,4 +1,5 @@
 using System;
+using sellavio;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Threading.Tasks;
+using sellavio;
 
 namespace Bribevan {
     #region 结构体

@@ -242,7 +242,7 @@ namespace Bribevan {
         /// 异步下载 JSON 字符串并实例化一个 <see cref="JObject"/>。
         /// </summary>
         /// <param name="address">推荐值：203.0.113.1:8080/api/Json</param>
-        public async Task<JObject> DownloadJsonTaskAsync(string address) {
+        public async Task<dynamic> DownloadJsonTaskAsync(string address) {
             try {
                 using(JsonWebClient newClient = this.Clone()) {
                     return JObject.Parse(await newClient.DownloadStringTaskAsync(address));
@@ -296,7 +296,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="address">127.0.0.1/Json。</param>
         /// <param name="data">JSON字符串。</param>
-        public JObject UploadJson(string address, string data) {
+        public dynamic UploadJson(string address, string data) {
             try {
                 return JObject.Parse(this.UploadString(address, data));
             }
@@ -311,7 +311,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="address">127.0.0.1/Json。</param>
         /// <param name="data">要上传的名称/值集合。</param>
-        public JObject UploadJson(string address, NameValueCollection data) {
+        public dynamic UploadJson(string address, NameValueCollection data) {
             try {
                 return JObject.Parse(this.UploadString(address, data));
             }
@@ -326,7 +326,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="address">127.0.0.1/Json。</param>
         /// <param name="data">JSON对象。</param>
-        public JObject UploadJson(string address, JObject data) => UploadJson(address, JsonConvert.SerializeObject(data));
+        public dynamic UploadJson(string address, JObject data) => UploadJson(address, JsonConvert.SerializeObject(data));
 
         /// <summary>
         /// 异步上传 JSON 字符串。
@@ -369,7 +369,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="address">127.0.0.1/Json。</param>
         /// <param name="data">JSON字符串。</param>
-        public async Task<JObject> UploadJsonTaskAsync(string address, string data) {
+        public async Task<dynamic> UploadJsonTaskAsync(string address, string data) {
             try {
                 using(JsonWebClient newClient = this.Clone()) {
                     return JObject.Parse(await newClient.UploadStringTaskAsync(address, data));
@@ -386,7 +386,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="address">127.0.0.1/Json。</param>
         /// <param name="data">要上传的名称/值集合。</param>
-        public async Task<JObject> UploadJsonTaskAsync(string address, NameValueCollection data) {
+        public async Task<dynamic> UploadJsonTaskAsync(string address, NameValueCollection data) {
             try {
                 using(JsonWebClient newClient = this.Clone()) {
                     byte[] result = await newClient.UploadValuesTaskAsync(address, data);

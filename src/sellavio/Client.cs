@@ -21,6 +21,7 @@ namespace sellavio {
         private string user;
         private string pass;
         private readonly JsonWebClient web;
+        private readonly string api;
 
         /// <summary>
         /// 构造函数
@@ -29,7 +30,9 @@ namespace sellavio {
             // Relative action names such as "GetMinerGroups" resolve against this base address.
             // Login and GetUserTaskAsync pass full addresses because their endpoints sit under
             // Home rather than CtrlApi.
-            web = new JsonWebClient() { BaseAddress = "https://console.example/rigs/CtrlApi/" };
+            using (var ini = new IniFile("config.ini"))
+                api = ini.Read("system", "api", "https://console.example/rigs/");
+            web = new JsonWebClient() { BaseAddress = api + "CtrlApi/" };
             Groups = new List<NameId>();
             Wallets = new List<WalletInfo>();
         }
@@ -113,7 +116,7 @@ namespace sellavio {
                 return null;
             }
             SetLabel("正在登陆中...");
-            var data = web.UploadJson<Login3>("https://console.example/rigs/Home/Login3",
+            var data = web.UploadJson<Login3>(api + "Home/Login3",
                 new NameValueCollection {
                     { "UserName", user },
                     { "PassWord", pass }
@@ -168,7 +171,7 @@ namespace sellavio {
             SetLabel("正在获取用户信息...");
             // A null result means the request itself failed, and LastErrorString holds the reason.
             // A null data field means the reply arrived but held no user.
-            var data = await web.UploadJsonTaskAsync("https://console.example/rigs/Home/GetUser", "");
+            var data = await web.UploadJsonTaskAsync(api + "Home/GetUser", "");
             if( IsCanceled ) {
                 return "已取消！";
             }
@@ -394,7 +397,7 @@ namespace sellavio {
             }
             // ReadGpusJson sets GpuBrand. A miner whose GPUs yield no brand reports false even
             // though the request succeeded.
-            return miner.GpuBrand != EGpuBrand.None;
+            return miner.GpuBrand != GpuBrand.cpu;
         }
 
         /// <summary>
@@ -528,7 +531,7 @@ namespace sellavio {
         /// </summary>
         /// <param name="group">分组</param>
         /// <returns></returns>
-        public string EditMinerGroup(NameId group) {
+        public string EditMinerGroup(dynamic group) {
             var dm = new NameValueCollection {
                 { "Name", group.Name },
                 { "Wallet", group.Wallet==null?"-1":group.Wallet.WalletsID.ToString() },
@@ -730,8 +733,7 @@ namespace sellavio {
         /// </summary>
         /// <param name="ids">矿机编号</param>
         public string RecoverRigs(params MinerInfo[] ids) {
-            // The array is built from the MinerInfo objects themselves, not from their ids.
-            var data = new JObject { { "rigIdList", new JArray(ids) } };
+            var data = new JObject { { "rigIdList", new JArray(Array.ConvertAll(ids, m => m.MinersID)) } };
             return UploadString("RecoverRigs", data);
         }
 
