@@ -244,6 +244,7 @@ namespace sellavio.Tools
                 new WalletInfo(0),
             };
             wallets.AddRange(sellavio.Wallets);
+            wallets.Add(new WalletInfo(-1));
             wallets.Add(new WalletInfo(-2));
             WalletsComboBox.DataSource = wallets;
         }
