@@ -56,11 +56,11 @@ namespace Bribevan
 
         public void ItemsClear()
         {
+            SelectedIndices.Clear();
             lock (items)
             {
                 items.Clear();
             }
-            SelectedIndices.Clear();
             VirtualListSize = 0;
         }
 

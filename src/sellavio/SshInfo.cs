@@ -531,8 +531,7 @@ namespace sellavio
                 Log.ReWrite("temp.txt", walletConf);
                 string newConf = Regex.Replace(walletConf, "POOL: .*, WALLET", "POOL: " + newPool + ", WALLET");
                 sftpClient.WriteAllText("/tmp/wallet.conf", newConf);
-                Send("cp -f /tmp/wallet.conf /sellavio-config/wallet.conf", 5000);
-                RestartMiner();
+                return Send("cp -f /tmp/wallet.conf /sellavio-config/wallet.conf", 5000);
             }
             return false;
         }

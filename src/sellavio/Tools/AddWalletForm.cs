@@ -51,11 +51,6 @@ namespace sellavio.Tools
 
         private void OkButton_Click(object sender, EventArgs e)
         {
-            if (sellavio == null)
-            {
-                MessageBox.Show(this, "请先登录。");
-                return;
-            }
             if (string.IsNullOrWhiteSpace(NameTextBox.Text) || string.IsNullOrWhiteSpace(EWalTextBox.Text)
                 || string.IsNullOrWhiteSpace(PoolTextBox.Text))
             {

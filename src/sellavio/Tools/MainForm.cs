@@ -553,7 +553,7 @@ namespace sellavio.Tools
             }
             int len = build.Length;
             if (len > 3)
-                TryHelper.Action(Clipboard.SetText, build.ToString(0, len - 2), TextDataFormat.Text);
+                TryHelper.Action(Clipboard.SetText, build.ToString(0, len - Environment.NewLine.Length), TextDataFormat.Text);
         }
 
         /// <summary>
@@ -686,7 +686,8 @@ namespace sellavio.Tools
         private void PuttyMenuItem_Click(object sender, EventArgs e)
         {
             SearchPutty();
-            if (puttyPath != null)
+            // The backup needs no PuTTY: it runs over SFTP and SSH.
+            if (puttyPath != null || sender == BackupVgaBiosMenuItem)
             {
                 GetSelectedMiners(out var miners);
                 // Double-clicking the list and the show-miner entry both open PuTTY in show-miner
@@ -1761,7 +1762,7 @@ namespace sellavio.Tools
             var len = builder.Length;
             if (len > 3)
             {
-                TryHelper.Action(Clipboard.SetText, builder.ToString(0, len - 2), TextDataFormat.Text);
+                TryHelper.Action(Clipboard.SetText, builder.ToString(0, len - Environment.NewLine.Length), TextDataFormat.Text);
             }
             else
             {
