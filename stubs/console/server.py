@@ -19,7 +19,11 @@ STATE = {}
 
 
 def reply(code=0, msg="ok", data=None, **extra):
-    return dict(code=code, msg=msg, data=data, **extra)
+    """A reply with no data leaves the field out, as Client checks it for null."""
+    out = dict(code=code, msg=msg, **extra)
+    if data is not None:
+        out["data"] = data
+    return out
 
 
 NOT_LOGGED_IN = reply(401, "未登录")
