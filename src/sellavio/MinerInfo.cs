@@ -436,7 +436,7 @@ namespace sellavio
                     if (StringHelper.Split(k, ":", out string key, out string val) && !string.IsNullOrWhiteSpace(val))
                     {
                         int.TryParse(key.TrimStart('#'), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int color);
-                        MillLabel.Add(new MinerLabel(val, Color.FromArgb(color)));
+                        MillLabel.Add(new MinerLabel(val, Color.FromArgb(255, Color.FromArgb(color))));
                     }
                 }
             }

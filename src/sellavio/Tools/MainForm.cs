@@ -69,15 +69,10 @@ namespace sellavio.Tools
             SearchPutty();
         }
 
-        public MainForm(CookieContainer cookie, object states)
+        public MainForm(CookieContainer cookie, object states) : this()
         {
-            NewMainForm();
             this.cookie = cookie;
             StatesComboBox.DataSource = states;
-            GroupsComboBox.DataSource = states;
-            WalletsComboBox.DataSource = states;
-            PageSizeComboBox.DataSource = states;
-            QueryNameComboBox.DataSource = states;
         }
 
         private void NewMainForm()

@@ -72,7 +72,7 @@ namespace sellavio.Tools
                     }
                 }
                 // An item with no match is deselected here.
-                items[x].Selected = b;
+                if (items[x].Selected != b) items[x].Selected = b;
                 if (b)
                 {
                     findedList.Add(x);
@@ -157,9 +157,11 @@ namespace sellavio.Tools
             for (int i = 0; i < Main.MinerListView.Items.Count; i++)
             {
                 var item = Main.MinerListView.Items[i];
-                // This is an assignment, not a comparison. Every rig missing from the online list
-                // is selected, and the rest are deselected.
-                if (item.Selected = !onlineMiners.Contains(item.Text))
+                // Every rig missing from the online list is selected, and the rest are deselected.
+                // Only changes are set: Mono fails on deselecting a row that is not selected.
+                var missing = !onlineMiners.Contains(item.Text);
+                if (item.Selected != missing) item.Selected = missing;
+                if (missing)
                     indexs.Add(i);
             }
             Main.MinerListView.EndUpdate();
