@@ -79,7 +79,7 @@ namespace Bribevan
         /// </summary>
         /// <param name="contents">数据</param>
         /// <returns></returns>
-        public Log Append(string contents) => Append(!string.IsNullOrWhiteSpace(contents), contents);
+        public Log Append(string contents) => Append(AppendTime && !string.IsNullOrWhiteSpace(contents), contents);
         /// <summary>
         /// default(string) is null, which writes just a line break.
         /// </summary>

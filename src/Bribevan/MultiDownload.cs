@@ -35,7 +35,8 @@ namespace Bribevan {
         private class Info
             : Disposable {
             private readonly MultiDownload Owner;
-            private readonly HttpWebRequest request;
+            private readonly string url;
+            private HttpWebRequest request;
             private HttpWebResponse response;
             public Exception Exception;
 
@@ -57,6 +58,7 @@ namespace Bribevan {
 
             public Info(MultiDownload owner, string url) {
                 this.Owner = owner;
+                this.url = url;
                 this.request = WebRequest.CreateHttp(url);
             }
 
@@ -78,6 +80,8 @@ namespace Bribevan {
             public Task<Info> DownloadAsync(long position, long length) {
                 Position = position;
                 Length.SetValue(length);
+                // Complete counts this range only, so a restarted connection starts from zero.
+                complete.SetValue(0);
 
                 cts = CancellationTokenSource.CreateLinkedTokenSource(Owner.cts.Token);
                 return Task = Task<Info>.Factory.StartNew(() => {
@@ -85,7 +89,9 @@ namespace Bribevan {
                     if(response == null) {
                         try {
                             // The range is inclusive at both ends, hence the -1: position 0 with
-                            // length 100 asks for bytes 0–99.
+                            // length 100 asks for bytes 0–99. A request is sent only once, so every
+                            // range gets a new one.
+                            request = WebRequest.CreateHttp(url);
                             request.AddRange(position, position + length - 1);
                             response = (HttpWebResponse) request.GetResponse();
                         }
@@ -100,7 +106,7 @@ namespace Bribevan {
                     Stream stream = response.GetResponseStream();
 
                     Stopwatch sw = Stopwatch.StartNew();
-
+                    try {
                     // Overage is checked on every pass because a thread splitting work may reduce
                     // Length during the read.
                     while(Overage > 0) {
@@ -114,11 +120,17 @@ namespace Bribevan {
                         // overrun into the next range.
                         int read = stream.Read(buff, 0, Overage > buff.Length ? buff.Length : unchecked((int) Overage));
                         if(read > 0) {
-                            // Queued before complete is raised, so the offset is computed from the
-                            // count before this read.
-                            Owner.AddBufferToList(position + complete.Value, buff, read);
+                            // Another connection may have taken the end of this range during the
+                            // read: bytes past the new end are dropped, under the lock it shrinks
+                            // Length with, so no byte is queued twice.
+                            lock(Length) {
+                                read = (int) Math.Min(read, Overage);
+                                // Queued before complete is raised, so the offset is computed from
+                                // the count before this read.
+                                Owner.AddBufferToList(position + complete.Value, buff, read);
 
-                            complete.IncValue(read);
+                                complete.IncValue(read);
+                            }
 
                             // Speed is the average in bytes per second since the start, and only
                             // the maximum seen is kept.
@@ -128,9 +140,14 @@ namespace Bribevan {
                             Thread.Sleep(50);
                     }
 
-                    // Cleared so that a later DownloadAsync on this Info sends a new ranged
-                    // request instead of reusing this stream.
-                    response = null;
+                    }
+                    finally {
+                        // Closed (which frees the connection) and cleared, so that a later
+                        // DownloadAsync on this Info sends a new ranged request instead of reusing
+                        // this stream.
+                        response.Dispose();
+                        response = null;
+                    }
 
                     return this;
                 }, cts.Token);
@@ -201,8 +218,10 @@ namespace Bribevan {
             // The first connection's full response supplies the size and is then reused for range
             // 0.
             FileSize = await Task.Factory.StartNew(infos[0].GetLength, cts.Token);
-            if(infos[0].Exception != null)
+            if(infos[0].Exception != null) {
+                IsBusy = false;
                 return infos[0].Exception.Message;
+            }
 
             string md5 = null;
             // 创造文件
@@ -220,6 +239,8 @@ namespace Bribevan {
                 onThreadCompleted = task => {
                     if(task.IsCanceled)
                         return;
+                    // One finished range at a time picks the work to take over.
+                    lock(infos) {
 
                     // Result is null when a range request failed.
                     Info info = task.Result;
@@ -253,14 +274,20 @@ namespace Bribevan {
                         // 只能结束资源所在线程，启动新的线程
                         infoMax.CancelAsync();
                         // Waits so that Complete no longer changes before the resume position is
-                        // read.
-                        infoMax.Task.Wait();
+                        // read. A range cancelled before its task started ends as a canceled task,
+                        // whose Wait throws.
+                        try {
+                            infoMax.Task.Wait();
+                        }
+                        catch(AggregateException) { }
+                        // What is left is read after the wait: the range went on until it stopped.
                         long pos = infoMax.Position + infoMax.Complete;
-                        info.DownloadAsync(pos, max).ContinueWith(onThreadCompleted);
+                        info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
                         return;
                     }
 
-                    {
+                    lock(infoMax.Length) {
+                        max = infoMax.Overage;
                         // The finishing connection takes the upper half, rounded up: 7 remaining
                         // bytes gives 4 to the new range and 3 kept.
                         long maxLen = max - max / 2;
@@ -269,6 +296,7 @@ namespace Bribevan {
                         infoMax.Length.IncValue(-maxLen);
                         long pos = infoMax.Position + (long) infoMax.Length;
                         info.DownloadAsync(pos, maxLen).ContinueWith(onThreadCompleted);
+                    }
                     }
                 };
 

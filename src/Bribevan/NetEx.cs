@@ -28,8 +28,7 @@ namespace Bribevan {
         /// </summary>
         /// <param name="ar">异步连接的状态。</param>
         private void Request(IAsyncResult ar) {
-            // Runs on the connect callback; the wait handle is set in finally so Connect wakes up
-            // on failure too.
+            // Runs after Connect's wait has ended, so EndConnect does not block.
             IsConnected = false;
             try {
                 this.EndConnect(ar);
@@ -57,8 +56,13 @@ namespace Bribevan {
             Stopwatch sw = Stopwatch.StartNew();
             // A completed wait only means the attempt ended; a refused connection also returns
             // elapsed time, with IsConnected false.
-            if(BeginConnect(host, port, Request, this).AsyncWaitHandle.WaitOne(timeout, false))
+            // The handle is set when the attempt ends, before any callback has run, so the attempt
+            // is ended here, after the wait, and IsConnected is known when Connect returns.
+            IAsyncResult ar = BeginConnect(host, port, null, this);
+            if(ar.AsyncWaitHandle.WaitOne(timeout, false)) {
+                Request(ar);
                 return sw.ElapsedMilliseconds;
+            }
 
             // Closing on timeout aborts the pending connect.
             this.Close();
@@ -81,7 +85,9 @@ namespace Bribevan {
             // A new socket is used for each ping because a socket cannot connect again once it has
             // been closed.
             using(TcpClientEx client = new TcpClientEx()) {
-                return client.Connect(host, port, timeout);
+                long time = client.Connect(host, port, timeout);
+                // A refused connection ends the wait too, but it is a failed ping.
+                return client.IsConnected ? time : -1;
             }
         }
 
