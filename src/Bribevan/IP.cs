@@ -96,9 +96,9 @@ namespace Bribevan {
             if(bit < 0 || bit > 32)
                 throw new ArgumentException("掩码位数只能为0 - 32。", nameof(bit));
 
-            // Shifting right rather than left leaves ones in the low bits, which in memory order
-            // are the first octets; for bit = 24 the value 0x00FFFFFF gives 255.255.255.0.
-            return new IPAddress(bit == 0 ? 0u : uint.MaxValue >> (32 - bit)); // 移位数为32时不会移位，所以0位单独处理。
+            // The ones are shifted into the high bits in host order and turned to network order,
+            // so the first octets come first; for bit = 20 the mask is 255.255.240.0.
+            return new IPAddress(bit == 0 ? 0u : (uint)IPAddress.HostToNetworkOrder((int)(uint.MaxValue << (32 - bit)))); // 移位数为32时不会移位，所以0位单独处理。
         }
 
         /// <summary>
