@@ -113,6 +113,10 @@ namespace sellavio.Tests
                 form.Select("x-new");
                 Assert.Equal(new[] { "查找", "查找到重复项: 2" }, Find(form, "DuplicateButton"));
                 Assert.Equal(new[] { "a01-02", "a01-02" }, Selected(form));
+                // With every row selected, the last row (no duplicate) is deselected too.
+                Key(form, Keys.Control | Keys.A);
+                Assert.Equal(new[] { "查找", "查找到重复项: 2" }, Find(form, "DuplicateButton"));
+                Assert.Equal(new[] { "a01-02", "a01-02" }, Selected(form));
             }
         }
 

@@ -49,10 +49,10 @@ namespace sellavio.Tools
             var items = Main.MinerListView.Items;
             Main.MinerListView.BeginUpdate();
 
-            // Compares every pair once. The last item needs no outer pass because all earlier
-            // items were compared with it. Items already in a group are skipped so no group is
+            // Compares every pair once. The last item still gets an outer pass, so that it is
+            // deselected when it has no match. Items already in a group are skipped so no group is
             // counted twice. Example: A, B, A, A selects indexes 0, 2 and 3, and the count is 3.
-            for (int x = 0; x < items.Count - 1; x++)
+            for (int x = 0; x < items.Count; x++)
             {
                 if (findedList.Contains(x))
                     continue;
