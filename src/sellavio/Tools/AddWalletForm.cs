@@ -181,7 +181,7 @@ namespace sellavio.Tools
             this.CoinTextBox.Name = "CoinTextBox";
             this.CoinTextBox.Size = new Size(100, 24);
             this.CoinTextBox.TabIndex = 5;
-            this.CoinTextBox.Text = "ETH";
+            this.CoinTextBox.Text = "eth";
             // 
             // MinerLabel
             // 
