@@ -37,12 +37,6 @@ namespace Bribevan {
             catch {
                 // 连接失败
             }
-            finally {
-                // Setting the handle ourselves guarantees the waiter wakes up at the end of the
-                // callback.
-                if(ar.AsyncWaitHandle is ManualResetEvent mre)
-                    mre.Set();
-            }
         }
 
         /// <summary>
