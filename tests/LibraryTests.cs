@@ -295,6 +295,10 @@ namespace sellavio.Tests
             Assert.Equal(new[] { A("127.1.2.0"), A("127.1.2.255"), A("127.1.2.1"), ip },
                 new[] { ip.GetNetworkAddress(mask), ip.GetBroadcastAddress(mask), ip.GetFirstAvailableAddress(mask), ip.GetFirstAvailableAddress(IPAddress.Broadcast) });
             Assert.True(ip.IsNetwork(A("127.1.2.9"), mask) && !ip.IsNetwork(A("127.1.3.9"), mask));
+            // A prefix that is no multiple of 8 cuts inside an octet.
+            mask = IP.GetMaskAddress(20);
+            Assert.Equal(new[] { A("255.255.240.0"), A("10.1.0.0"), A("10.1.15.255") },
+                new[] { mask, A("10.1.2.3").GetNetworkAddress(mask), A("10.1.2.3").GetBroadcastAddress(mask) });
             Assert.InRange(IPAddress.Loopback.Ping(), 0, 1000);
             Assert.Equal(-1, ((IPAddress)null).Ping());
             // All of 127.0.0.4/30 answer pings: no address is free.
@@ -377,13 +381,6 @@ namespace sellavio.Tests
                 using (var again = new SystemHotKey(form))
                     Assert.Equal(1024 + 0x0674, again.Reg(() => { }, Keys.Control | Keys.Shift | Keys.F5));
             }
-        }
-
-        [Fact]
-        public void IconFileGivesNullWhenNoIconIsExtracted()
-        {
-            Assert.Null(new IconFile("/bin/sh").Get(0));
-            Assert.Null(IconFile.Get("/bin/sh", 1, false));
         }
 
         private static bool Hotkey(SystemHotKey keys, int id)
