@@ -107,39 +107,38 @@ namespace Bribevan {
 
                     Stopwatch sw = Stopwatch.StartNew();
                     try {
-                    // Overage is checked on every pass because a thread splitting work may reduce
-                    // Length during the read.
-                    while(Overage > 0) {
-                        if(IsCanceled)
-                            return this;
+                        // Overage is checked on every pass because a thread splitting work may reduce
+                        // Length during the read.
+                        while(Overage > 0) {
+                            if(IsCanceled)
+                                return this;
 
-                        // A new buffer each time, because the previous one is still queued in the
-                        // owner's list until the writer drains it.
-                        byte[] buff = new byte[10 * 1024];
-                        // Never reads past the range, so a response that keeps going does not
-                        // overrun into the next range.
-                        int read = stream.Read(buff, 0, Overage > buff.Length ? buff.Length : unchecked((int) Overage));
-                        if(read > 0) {
-                            // Another connection may have taken the end of this range during the
-                            // read: bytes past the new end are dropped, under the lock it shrinks
-                            // Length with, so no byte is queued twice.
-                            lock(Length) {
-                                read = (int) Math.Min(read, Overage);
-                                // Queued before complete is raised, so the offset is computed from
-                                // the count before this read.
-                                Owner.AddBufferToList(position + complete.Value, buff, read);
+                            // A new buffer each time, because the previous one is still queued in the
+                            // owner's list until the writer drains it.
+                            byte[] buff = new byte[10 * 1024];
+                            // Never reads past the range, so a response that keeps going does not
+                            // overrun into the next range.
+                            int read = stream.Read(buff, 0, Overage > buff.Length ? buff.Length : unchecked((int) Overage));
+                            if(read > 0) {
+                                // Another connection may have taken the end of this range during the
+                                // read: bytes past the new end are dropped, under the lock it shrinks
+                                // Length with, so no byte is queued twice.
+                                lock(Length) {
+                                    read = (int) Math.Min(read, Overage);
+                                    // Queued before complete is raised, so the offset is computed from
+                                    // the count before this read.
+                                    Owner.AddBufferToList(position + complete.Value, buff, read);
 
-                                complete.IncValue(read);
+                                    complete.IncValue(read);
+                                }
+
+                                // Speed is the average in bytes per second since the start, and only
+                                // the maximum seen is kept.
+                                maxSpeed.SetValueForMax((long) complete / sw.Elapsed.TotalSeconds);
                             }
-
-                            // Speed is the average in bytes per second since the start, and only
-                            // the maximum seen is kept.
-                            maxSpeed.SetValueForMax((long) complete / sw.Elapsed.TotalSeconds);
+                            else
+                                Thread.Sleep(50);
                         }
-                        else
-                            Thread.Sleep(50);
-                    }
-
                     }
                     finally {
                         // Closed (which frees the connection) and cleared, so that a later
@@ -241,62 +240,61 @@ namespace Bribevan {
                         return;
                     // One finished range at a time picks the work to take over.
                     lock(infos) {
+                        // Result is null when a range request failed.
+                        Info info = task.Result;
 
-                    // Result is null when a range request failed.
-                    Info info = task.Result;
-
-                    // 获取剩余最多的
-                    long max;
-                    Info infoMax = null;
-                    foreach(Info item in infos) {
-                        max = item.Overage;
-                        // Ranges that are cancelled or finished cannot be split.
-                        if(!item.IsCanceled && max != 0) {
-                            if(infoMax == null)
-                                infoMax = item;
-                            else if(max > infoMax.Overage)
-                                infoMax = item;
+                        // 获取剩余最多的
+                        long max;
+                        Info infoMax = null;
+                        foreach(Info item in infos) {
+                            max = item.Overage;
+                            // Ranges that are cancelled or finished cannot be split.
+                            if(!item.IsCanceled && max != 0) {
+                                if(infoMax == null)
+                                    infoMax = item;
+                                else if(max > infoMax.Overage)
+                                    infoMax = item;
+                            }
                         }
-                    }
 
-                    if(infoMax == null)
-                        return;
+                        if(infoMax == null)
+                            return;
 
-                    max = infoMax.Overage;
-
-                    // 最大速度小于当前结束项的速度则无意义分线程。
-                    if(info.MaxSpeed < infoMax.MaxSpeed)
-                        return;
-
-                    // 如果最大剩余文件小于结束项的最大速度则无意义分线程。
-                    if(max < info.MaxSpeed || info.MaxSpeed / 2 > infoMax.MaxSpeed) {
-                        // 不能分线程的操作
-                        // 只能结束资源所在线程，启动新的线程
-                        infoMax.CancelAsync();
-                        // Waits so that Complete no longer changes before the resume position is
-                        // read. A range cancelled before its task started ends as a canceled task,
-                        // whose Wait throws.
-                        try {
-                            infoMax.Task.Wait();
-                        }
-                        catch(AggregateException) { }
-                        // What is left is read after the wait: the range went on until it stopped.
-                        long pos = infoMax.Position + infoMax.Complete;
-                        info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
-                        return;
-                    }
-
-                    lock(infoMax.Length) {
                         max = infoMax.Overage;
-                        // The finishing connection takes the upper half, rounded up: 7 remaining
-                        // bytes gives 4 to the new range and 3 kept.
-                        long maxLen = max - max / 2;
-                        // Shrinks the old range first, so the running loop stops at the new end
-                        // before the taken bytes are read twice.
-                        infoMax.Length.IncValue(-maxLen);
-                        long pos = infoMax.Position + (long) infoMax.Length;
-                        info.DownloadAsync(pos, maxLen).ContinueWith(onThreadCompleted);
-                    }
+
+                        // 最大速度小于当前结束项的速度则无意义分线程。
+                        if(info.MaxSpeed < infoMax.MaxSpeed)
+                            return;
+
+                        // 如果最大剩余文件小于结束项的最大速度则无意义分线程。
+                        if(max < info.MaxSpeed || info.MaxSpeed / 2 > infoMax.MaxSpeed) {
+                            // 不能分线程的操作
+                            // 只能结束资源所在线程，启动新的线程
+                            infoMax.CancelAsync();
+                            // Waits so that Complete no longer changes before the resume position is
+                            // read. A range cancelled before its task started ends as a canceled task,
+                            // whose Wait throws.
+                            try {
+                                infoMax.Task.Wait();
+                            }
+                            catch(AggregateException) { }
+                            // What is left is read after the wait: the range went on until it stopped.
+                            long pos = infoMax.Position + infoMax.Complete;
+                            info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
+                            return;
+                        }
+
+                        lock(infoMax.Length) {
+                            max = infoMax.Overage;
+                            // The finishing connection takes the upper half, rounded up: 7 remaining
+                            // bytes gives 4 to the new range and 3 kept.
+                            long maxLen = max - max / 2;
+                            // Shrinks the old range first, so the running loop stops at the new end
+                            // before the taken bytes are read twice.
+                            infoMax.Length.IncValue(-maxLen);
+                            long pos = infoMax.Position + (long) infoMax.Length;
+                            info.DownloadAsync(pos, maxLen).ContinueWith(onThreadCompleted);
+                        }
                     }
                 };
 
