@@ -106,6 +106,8 @@ namespace sellavio
 
         public override int GetHashCode()
         {
+            if (IsEmpty())
+                return 0;
             var hashCode = 1564673512;
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(CORE_CLOCK);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(CORE_VDDC);

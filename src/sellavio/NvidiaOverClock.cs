@@ -91,6 +91,8 @@ namespace sellavio
         }
         public override int GetHashCode()
         {
+            if (this.IsEmpty())
+                return 0;
             var hashCode = -1435393265;
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.CLOCK);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.MEM);
