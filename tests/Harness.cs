@@ -24,13 +24,20 @@ namespace sellavio.Tests
         public readonly string Dir;
         private readonly Process process;
 
-        public ConsoleStub()
+        public ConsoleStub() : this(null)
+        {
+        }
+
+        /// <summary>
+        /// The stand-in seeded from another file than its farm.json.
+        /// </summary>
+        internal ConsoleStub(string seed)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(Repo, "stubs", "console", "server.py")}\" {Port}")
+            process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(Repo, "stubs", "console", "server.py")}\" {Port}" + (seed == null ? "" : $" \"{seed}\""))
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,

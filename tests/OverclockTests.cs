@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using sellavio.Tools;
 using Xunit;
 
@@ -91,6 +92,49 @@ namespace sellavio.Tests
                 form.Query();
                 Assert.NotEqual(started, form.Row(1001).startTime);
             }
+        }
+
+        [Fact]
+        public void SingleOverclockLoadsRigsWhoseSharedSettingsAreMissing()
+        {
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(ConsoleStub.Repo, "stubs", "console", "farm.json")));
+            seed["rigs"][0]["Amd_OC"] = null;    // a01-01, four AMD cards
+            seed["rigs"][1]["Nvidia_OC"] = null; // n01-01, three Nvidia cards
+            File.WriteAllText("no-oc.json", seed.ToString());
+            var dir = Environment.CurrentDirectory;
+            try
+            {
+                using (new ConsoleStub(Path.GetFullPath("no-oc.json")))
+                using (var form = App.LogIn())
+                {
+                    form.Query();
+                    int Cards(int id, Func<SingleOverclockForm, Control[]> controls)
+                    {
+                        var cards = -1;
+                        form.SelectIds(id);
+                        using (new Modals(Ui.When(f => controls((SingleOverclockForm)f) != null && !form.sellavio.Visible, f =>
+                        {
+                            cards = controls((SingleOverclockForm)f).Count(c => c != null);
+                            f.DialogResult = DialogResult.Cancel;
+                        })))
+                            form.Raise("SingleOverClockMenuItem_Click");
+                        return cards;
+                    }
+                    Assert.Equal(4, Cards(1001, f => f.AmdOverClockControls));
+                    Assert.Equal(3, Cards(1002, f => f.NvidiaOverClockControls));
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = dir;
+            }
+        }
+
+        [Fact]
+        public void EmptySettingsAreOneKeyWhetherNullOrBlank()
+        {
+            Assert.Single(new[] { new AmdOverClock(0), JsonConvert.DeserializeObject<AmdOverClock>("{}"), new AmdOverClock(1, " ", "", "", "", "", "", "", "") }.Distinct());
+            Assert.Single(new[] { new NvidiaOverClock(0), JsonConvert.DeserializeObject<NvidiaOverClock>("{}") }.Distinct());
         }
 
         [Fact]

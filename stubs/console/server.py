@@ -153,11 +153,12 @@ def groups_reply():
 
 
 def rig_info(r):
-    """GetRigInfo data: the saved overclock, with the per-card lists as JSON text as the C# reads them."""
-    a, n = dict(r["Amd_OC"]), dict(r["Nvidia_OC"])
-    a["Amd_Single_OC"] = json.dumps(a["Amd_Single_OC"]) if a["Amd_Single_OC"] else ""
-    n["Nvidia_Single_OC"] = json.dumps(n["Nvidia_Single_OC"]) if n["Nvidia_Single_OC"] else ""
-    return dict(MinersID=r["MinersID"], Name=r["Name"], NewIP=r["NewIP"], Amd_OC=a, Nvidia_OC=n)
+    """GetRigInfo data: the saved overclock, with the per-card lists as JSON text as the C# reads them.
+    A brand whose settings the seed gives as null is sent as null."""
+    out = dict(MinersID=r["MinersID"], Name=r["Name"], NewIP=r["NewIP"])
+    for key, cards in (("Amd_OC", "Amd_Single_OC"), ("Nvidia_OC", "Nvidia_Single_OC")):
+        out[key] = r[key] and dict(r[key], **{cards: json.dumps(r[key][cards]) if r[key][cards] else ""})
+    return out
 
 
 def hello(r):

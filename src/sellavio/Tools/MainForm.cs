@@ -1175,11 +1175,11 @@ namespace sellavio.Tools
                                 {
                                     // Each GPU takes its own saved settings when present and
                                     // non-empty. Otherwise it takes the rig-wide settings cloned
-                                    // for index i, or, when those are empty too, the form's
+                                    // for index i, or, when those are empty or missing, the form's
                                     // defaults cloned for index i.
                                     acs[i] = (miner.Amd_OC?.Amd_Single_OC?.Length > i && !miner.Amd_OC.Amd_Single_OC[i].IsEmpty())
                                         ? miner.Amd_OC.Amd_Single_OC[i]
-                                        : miner.Amd_OC.IsEmpty() ? AmdSuperFrequencyDownForm.ocControl.OC.Clone(i) : miner.Amd_OC.Clone(i);
+                                        : (miner.Amd_OC?.IsEmpty() ?? true) ? AmdSuperFrequencyDownForm.ocControl.OC.Clone(i) : miner.Amd_OC.Clone(i);
                                     if (miner.mons?.Length <= i || miner.mons[i].mon < 1)
                                     {
                                         var core = StringHelper.ToInt32(acs[i].CORE_CLOCK) - (int)AmdSuperFrequencyDownForm.CoreClock.Value;
@@ -1311,8 +1311,8 @@ namespace sellavio.Tools
                                             // PLIMIT 100 against a target of 100/1200/120 gives
                                             // 100, 1000, the form fan, 120. A GPU already at or
                                             // below the target on all three is left out of acs.
-                                            var oc = (miner.Nvidia_OC.Nvidia_Single_OC?.Length > i)
-                                            ? miner.Nvidia_OC.Nvidia_Single_OC[i] : miner.Nvidia_OC.Clone(i);
+                                            var oc = (miner.Nvidia_OC?.Nvidia_Single_OC?.Length > i)
+                                            ? miner.Nvidia_OC.Nvidia_Single_OC[i] : (miner.Nvidia_OC ?? new NvidiaOverClock(-1)).Clone(i);
                                             if (oc.IsEmpty())
                                             {
                                                 isSet = true;

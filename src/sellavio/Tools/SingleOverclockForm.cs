@@ -111,7 +111,7 @@ namespace sellavio.Tools
                                 // Uses the per-card settings when the server sent them, otherwise
                                 // a clone of the shared settings. With two per-card entries and
                                 // four GPUs, GPU2 and GPU3 get clones.
-                                this.AmdOverClocks[i] = (this.miner.Amd_OC.Amd_Single_OC?.Length ?? 0) > i ? this.miner.Amd_OC.Amd_Single_OC[i] : this.miner.Amd_OC.Clone(i);
+                                this.AmdOverClocks[i] = (this.miner.Amd_OC?.Amd_Single_OC?.Length ?? 0) > i ? this.miner.Amd_OC.Amd_Single_OC[i] : (this.miner.Amd_OC ?? new AmdOverClock(-1)).Clone(i);
                                 // A card with no monitor entry counts as hash 0 and temperature
                                 // "0".
                                 var mon = (this.miner.mons?.Length ?? 0) <= i ? 0d : this.miner.mons[i].mon;
@@ -147,7 +147,7 @@ namespace sellavio.Tools
                             this.NvidiaOverClockControls = new NvidiaOverclockControl[this.miner.Gpus.Length];
                             for (var i = 0; i < this.miner.Gpus.Length; ++i)
                             {
-                                this.NvidiaOverClocks[i] = (this.miner.Nvidia_OC.Nvidia_Single_OC?.Length ?? 0) > i ? this.miner.Nvidia_OC.Nvidia_Single_OC[i] : this.miner.Nvidia_OC.Clone(i);
+                                this.NvidiaOverClocks[i] = (this.miner.Nvidia_OC?.Nvidia_Single_OC?.Length ?? 0) > i ? this.miner.Nvidia_OC.Nvidia_Single_OC[i] : (this.miner.Nvidia_OC ?? new NvidiaOverClock(-1)).Clone(i);
                                 var mon = (this.miner.mons?.Length ?? 0) <= i ? 0d : this.miner.mons[i].mon;
                                 var tempstr = (this.miner.mons?.Length ?? 0) <= i ? "0" : this.miner.mons[i].tempstr;
                                 if (this.is0 < 0 && mon < 1)
