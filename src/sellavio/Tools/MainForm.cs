@@ -311,9 +311,9 @@ namespace sellavio.Tools
                         var pages = new List<NameId>();
                         for (var i = 1; i <= lastQuery.PageCount; i++)
                             pages.Add(new NameId($"第{i}页", i));
-                        PageSwitchComboBox.DataSource = pages;
                         this.SafeInvoke(() =>
                         {
+                            PageSwitchComboBox.DataSource = pages;
                             PageSwitchComboBox.SelectedIndex = 0; //加入数据时会自动设置为0，引发selectedValueChanged
                             PageSwitchComboBox.Visible = true;
                         });
