@@ -210,6 +210,7 @@ namespace sellavio
                 }
                 catch (SshConnectionException)
                 {
+                    if (IsCanceled) return false;
                     continue;
                 }
                 catch
@@ -237,6 +238,7 @@ namespace sellavio
                 }
                 catch (SshConnectionException)
                 {
+                    if (IsCanceled) return false;
                     continue;
                 }
                 catch
@@ -861,10 +863,14 @@ namespace sellavio
         {
             try
             {
+                string result;
                 using (FileStream localStream = File.OpenWrite(localPath))
                 {
-                    return SftpDownloadFile(remotePath, localStream);
+                    result = SftpDownloadFile(remotePath, localStream);
                 }
+                // 下载失败时删除不完整的本地文件，以免被当作已有的备份。
+                if (result != null) File.Delete(localPath);
+                return result;
             }
             catch (Exception ex)
             {
@@ -1060,32 +1066,38 @@ namespace sellavio
                 string rStr;
                 if (!File.Exists(bakLocalFile) && vBiosLock.Lock(fileName))
                 {
-                    string backupRemoteFile2 = string.Format("/tmp/{0}.rom", i);
-                    if (Send(string.Format("amdvbflash -s {0} {1} {2}",
-                        i, backupRemoteFile2, StringHelper.Equals(mName, StringMatchs.Starts, "5500", "5600", "5700") ? "80000" : "40000"), 30000, " bytes saved, ") >= 0)
+                    try
                     {
-                        if (!Directory.Exists(vBiosBackupsDir))
+                        string backupRemoteFile2 = string.Format("/tmp/{0}.rom", i);
+                        if (Send(string.Format("amdvbflash -s {0} {1} {2}",
+                            i, backupRemoteFile2, StringHelper.Equals(mName, StringMatchs.Starts, "5500", "5600", "5700") ? "80000" : "40000"), 30000, " bytes saved, ") >= 0)
                         {
-                            Directory.CreateDirectory(vBiosBackupsDir);
-                        }
-                        string dStr = SftpDownloadFile(backupRemoteFile2, bakLocalFile);
-                        if (dStr == null)
-                        {
-                            result = true;
-                            rStr = "备份成功";
+                            if (!Directory.Exists(vBiosBackupsDir))
+                            {
+                                Directory.CreateDirectory(vBiosBackupsDir);
+                            }
+                            string dStr = SftpDownloadFile(backupRemoteFile2, bakLocalFile);
+                            if (dStr == null)
+                            {
+                                result = true;
+                                rStr = "备份成功";
+                            }
+                            else
+                            {
+                                result = false;
+                                rStr = "下载出错: " + dStr;
+                            }
                         }
                         else
                         {
                             result = false;
-                            rStr = "下载出错: " + dStr;
+                            rStr = "提取文件出错";
                         }
                     }
-                    else
+                    finally
                     {
-                        result = false;
-                        rStr = "提取文件出错";
+                        vBiosLock.UnLock(fileName);
                     }
-                    vBiosLock.UnLock(fileName);
                 }
                 else
                 {
@@ -1133,11 +1145,13 @@ namespace sellavio
                 for (int i = 0; i < miner.Gpus.Length; i++)
                 {
                     sellavio?.SetProgress($"正在备份GPU{i}的显卡BIOS...", i, 0, true);
-                    BackupVbios(i);
+                    // 备份或上传失败的卡不刷入。
+                    if (!BackupVbios(i)) continue;
                     sellavio?.SetLabel("正在刷入Vbios文件", true);
                     string localPath = "123123.com";
                     string remotePath = "/tmp/" + StringHelper.RandomStr(5) + ".rom";
                     string newPath = SftpUploadFile(localPath, remotePath, true);
+                    if (newPath == null) continue;
                     Send(string.Format("amdvbflash -f -p {0} {1}", i, newPath), 40000);
                 }
                 sellavio?.IncProgress("刷入完成。", true, 1);
