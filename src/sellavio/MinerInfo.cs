@@ -547,7 +547,7 @@ namespace sellavio
             {
                 Directory.CreateDirectory(dic);
             }
-            Ssh = new SshInfo(this, source) { PuttyLogPath = string.Format(@"{0}\{1}-{2:hhmmss}.log", dic, ToString(), DateTime.Now) };
+            Ssh = new SshInfo(this, source) { PuttyLogPath = string.Format(@"{0}\{1}-{2:HHmmss}.log", dic, ToString(), DateTime.Now) };
             if (Ssh.StartPutty(showMiner))
             {
                 return true;

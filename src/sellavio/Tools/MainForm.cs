@@ -755,7 +755,7 @@ namespace sellavio.Tools
                 if (miners.Length == 0) return;
                 bool show = PuttyRunCommandForm.ShowPuttyWindowCheckBox.Checked;
                 bool multi = PuttyRunCommandForm.MultiThreadCheckBox.Checked;
-                var log = new Log($@"log\{DateTime.Now:yyyyMMdd}\RunCommand\{DateTime.Now:yyyyMMddhhmmss}.log");
+                var log = new Log($@"log\{DateTime.Now:yyyyMMdd}\RunCommand\{DateTime.Now:yyyyMMddHHmmss}.log");
                 sellavio.ShowDialog(() =>
                 {
                     sellavio.SetProgress("开始运行指定的命令...", 0, miners.Length);
@@ -867,6 +867,7 @@ namespace sellavio.Tools
                                 m.Ssh.RestartMiner();
                                 sellavio.IncProgress("切换成功。", true);
                             }
+                            ((MinerInfo)o).Ssh?.Dispose();
                         }, miner, sellavio.Token);
                     }
                     Task.WaitAll(tasks);
@@ -1746,6 +1747,11 @@ namespace sellavio.Tools
                             }
                             catch (Exception)
                             {
+                                sellavio.IncProgress($"获取{m}的MAC地址失败！");
+                            }
+                            finally
+                            {
+                                m.Ssh?.Dispose();
                             }
                     }, miners[i], sellavio.Token);
                 }
