@@ -662,13 +662,13 @@ namespace sellavio {
         /// <param name="id">矿机编号</param>
         /// <param name="newName">新名字</param>
         public async Task<string> ChangeName(string key, int id, string newName) {
-            // The key, new name and id are placed into the query string as given.
+            // The key and id are placed into the query string as given; the new name is escaped.
             const string address = "UpdateMillMane?key={0}&name={1}&millId={2}";
             // Any exception, including a cancel, yields null rather than an error message.
             try {
                 using( JsonWebClient newClient = web.Clone() ) {
                     return await newClient.DownloadStringTaskAsync(
-                        string.Format(address, key, newName, id));
+                        string.Format(address, key, Uri.EscapeDataString(newName), id));
                 }
             } catch {
                 return null;
