@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace sellavio.Tools
@@ -34,7 +35,7 @@ namespace sellavio.Tools
         /// </summary>
         public void SetData(IList list)
         {
-            foreach (Label item in LabelPanel.Controls)
+            foreach (Label item in LabelPanel.Controls.Cast<Label>().ToArray())
                 item.Dispose();
             Labels.Clear();
             foreach (MinerLabel item in list)
