@@ -157,11 +157,15 @@ namespace sellavio.Tests
             using (Serve(c => ServeRange(c, data), out var url))
             using (var dl = new MultiDownload { Threads = 3 })
             {
-                var run = dl.StartAsync("got.bin", true, url + "f");
-                Assert.True(await Task.WhenAny(run, Task.Delay(10000)) == run, "download hangs");
-                Assert.Equal(data, File.ReadAllBytes("got.bin"));
-                Assert.Equal(BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "").ToLower(), run.Result);
-                Assert.False(File.Exists("got.bin.dl"));
+                // The same downloader fetches a second time.
+                for (var i = 0; i < 2; i++)
+                {
+                    var run = dl.StartAsync("got.bin", true, url + "f");
+                    Assert.True(await Task.WhenAny(run, Task.Delay(10000)) == run, "download hangs");
+                    Assert.Equal(data, File.ReadAllBytes("got.bin"));
+                    Assert.Equal(BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "").ToLower(), run.Result);
+                    Assert.False(File.Exists("got.bin.dl"));
+                }
             }
         }
 
@@ -178,6 +182,36 @@ namespace sellavio.Tests
                 Assert.Contains("404", await dl.StartAsync("x", false, url + "none"));
                 Assert.False(dl.IsBusy);
                 Assert.False(File.Exists("x") || File.Exists("x.dl"));
+            }
+            // A cancel, a range that fails or comes short, or a file that cannot be made ends the
+            // download, and leaves the downloader free.
+            var data = new byte[300_000];
+            using (var release = new ManualResetEventSlim())
+            using (Serve(c =>
+            {
+                var ranged = c.Request.Headers["Range"] != null;
+                if (ranged && c.Request.Url.AbsolutePath == "/bad") c.Response.StatusCode = 500;
+                else if (ranged && c.Request.Url.AbsolutePath == "/short") c.Response.OutputStream.Write(data, 0, 10);
+                else { if (ranged) release.Wait(5000); ServeRange(c, data); }
+            }, out var url2))
+            using (var dl = new MultiDownload { Threads = 2 })
+            {
+                // Run aside and bounded: a start runs on the caller's thread until its first wait.
+                async Task<string> Run(Func<Task<string>> start)
+                {
+                    var run = Task.Run(start);
+                    var ended = await Task.WhenAny(run, Task.Delay(10000)) == run;
+                    Assert.True(ended && !dl.IsBusy, "download hangs or stays busy");
+                    return await run;
+                }
+                var slow = Run(() => dl.StartAsync("y", false, url2 + "f"));
+                SpinWait.SpinUntil(() => dl.FileSize > 0, 5000);
+                dl.CancelAsync();
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => slow);
+                Assert.Contains("500", await Run(() => dl.StartAsync("y", false, url2 + "bad")));
+                Assert.Equal(new EndOfStreamException().Message, await Run(() => dl.StartAsync("y", false, url2 + "short")));
+                await Assert.ThrowsAnyAsync<IOException>(() => Run(() => dl.StartAsync("none/y", false, url2 + "bad")));
+                release.Set();
             }
         }
 

@@ -137,8 +137,15 @@ namespace Bribevan {
                                 maxSpeed.SetValueForMax((long) complete / sw.Elapsed.TotalSeconds);
                             }
                             else
-                                Thread.Sleep(50);
+                                // Read gives 0 only at the end of the stream: the server closed the
+                                // range before its end.
+                                throw new EndOfStreamException();
                         }
+                    }
+                    catch(Exception ex) {
+                        // A failed read ends the range as a failed request does.
+                        Exception = ex;
+                        return null;
                     }
                     finally {
                         // Closed (which frees the connection) and cleared, so that a later
@@ -205,6 +212,10 @@ namespace Bribevan {
             IsBusy = true;
 
             cts = new CancellationTokenSource();
+            // Counts and chunks of an earlier download are not this one's.
+            complete = 0;
+            lock(bufferList)
+                bufferList.Clear();
 
             List<Info> infos = new List<Info>();
             // Each URL gets Threads connections, so with 2 URLs and 3 threads the file is split
@@ -214,13 +225,12 @@ namespace Bribevan {
                     infos.Add(new Info(this, url));
             }
 
+            try {
             // The first connection's full response supplies the size and is then reused for range
             // 0.
             FileSize = await Task.Factory.StartNew(infos[0].GetLength, cts.Token);
-            if(infos[0].Exception != null) {
-                IsBusy = false;
+            if(infos[0].Exception != null)
                 return infos[0].Exception.Message;
-            }
 
             string md5 = null;
             // 创造文件
@@ -240,8 +250,11 @@ namespace Bribevan {
                         return;
                     // One finished range at a time picks the work to take over.
                     lock(infos) {
-                        // Result is null when a range request failed.
+                        // Result is null when a range request or read failed; that fails the
+                        // download, so nothing is taken over.
                         Info info = task.Result;
+                        if(info == null)
+                            return;
 
                         // 获取剩余最多的
                         long max;
@@ -278,14 +291,19 @@ namespace Bribevan {
                                 infoMax.Task.Wait();
                             }
                             catch(AggregateException) { }
-                            // What is left is read after the wait: the range went on until it stopped.
+                            // What is left is read after the wait: the range went on until it stopped,
+                            // and may have finished, which leaves nothing to ask for.
                             long pos = infoMax.Position + infoMax.Complete;
-                            info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
+                            if(infoMax.Overage > 0)
+                                info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
                             return;
                         }
 
                         lock(infoMax.Length) {
                             max = infoMax.Overage;
+                            // The range may have finished since it was picked.
+                            if(max == 0)
+                                return;
                             // The finishing connection takes the upper half, rounded up: 7 remaining
                             // bytes gives 4 to the new range and 3 kept.
                             long maxLen = max - max / 2;
@@ -316,6 +334,13 @@ namespace Bribevan {
                 // The loop ends by counting written bytes, not by waiting on tasks, so every byte
                 // of FileSize must arrive exactly once.
                 while(complete < FileSize) {
+                    // A failed range ends the download with its error, as a failed length does;
+                    // CancelAsync ends it with OperationCanceledException.
+                    Info failed = infos.FirstOrDefault(item => item.Exception != null);
+                    if(failed != null)
+                        return failed.Exception.Message;
+                    cts.Token.ThrowIfCancellationRequested();
+
                     BufferInfo buff;
                     lock(bufferList)
                         buff = bufferList.FirstOrDefault();
@@ -348,9 +373,15 @@ namespace Bribevan {
                 File.Delete(fileName);
             File.Move(fileName + ".dl", fileName);
 
-            IsBusy = false;
-
             return md5;
+            }
+            finally {
+                // However the download ends, its ranges stop, their connections close and the
+                // downloader is free again.
+                cts.Cancel();
+                infos.ForEach(item => item.Dispose());
+                IsBusy = false;
+            }
         }
 
         public void CancelAsync() {
