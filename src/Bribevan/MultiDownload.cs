@@ -226,154 +226,154 @@ namespace Bribevan {
             }
 
             try {
-            // The first connection's full response supplies the size and is then reused for range
-            // 0.
-            FileSize = await Task.Factory.StartNew(infos[0].GetLength, cts.Token);
-            if(infos[0].Exception != null)
-                return infos[0].Exception.Message;
+                // The first connection's full response supplies the size and is then reused for range
+                // 0.
+                FileSize = await Task.Factory.StartNew(infos[0].GetLength, cts.Token);
+                if(infos[0].Exception != null)
+                    return infos[0].Exception.Message;
 
-            string md5 = null;
-            // 创造文件
-            using(var fsw = File.Create(fileName + ".dl")) {
-                // 分配线程
-                long average = FileSize / infos.Count;
-                // The remainder is spread one extra byte per range from the first range onward,
-                // e.g. 10 bytes over 3 ranges gives 4, 3, 3.
-                long extension = FileSize % infos.Count;
-                long position = 0;
+                string md5 = null;
+                // 创造文件
+                using(var fsw = File.Create(fileName + ".dl")) {
+                    // 分配线程
+                    long average = FileSize / infos.Count;
+                    // The remainder is spread one extra byte per range from the first range onward,
+                    // e.g. 10 bytes over 3 ranges gives 4, 3, 3.
+                    long extension = FileSize % infos.Count;
+                    long position = 0;
 
-                Action<Task<Info>> onThreadCompleted = null;
-                // When a range finishes, its connection takes over work from the range with the
-                // most bytes still to go.
-                onThreadCompleted = task => {
-                    if(task.IsCanceled)
-                        return;
-                    // One finished range at a time picks the work to take over.
-                    lock(infos) {
-                        // Result is null when a range request or read failed; that fails the
-                        // download, so nothing is taken over.
-                        Info info = task.Result;
-                        if(info == null)
+                    Action<Task<Info>> onThreadCompleted = null;
+                    // When a range finishes, its connection takes over work from the range with the
+                    // most bytes still to go.
+                    onThreadCompleted = task => {
+                        if(task.IsCanceled)
                             return;
-
-                        // 获取剩余最多的
-                        long max;
-                        Info infoMax = null;
-                        foreach(Info item in infos) {
-                            max = item.Overage;
-                            // Ranges that are cancelled or finished cannot be split.
-                            if(!item.IsCanceled && max != 0) {
-                                if(infoMax == null)
-                                    infoMax = item;
-                                else if(max > infoMax.Overage)
-                                    infoMax = item;
-                            }
-                        }
-
-                        if(infoMax == null)
-                            return;
-
-                        max = infoMax.Overage;
-
-                        // 最大速度小于当前结束项的速度则无意义分线程。
-                        if(info.MaxSpeed < infoMax.MaxSpeed)
-                            return;
-
-                        // 如果最大剩余文件小于结束项的最大速度则无意义分线程。
-                        if(max < info.MaxSpeed || info.MaxSpeed / 2 > infoMax.MaxSpeed) {
-                            // 不能分线程的操作
-                            // 只能结束资源所在线程，启动新的线程
-                            infoMax.CancelAsync();
-                            // Waits so that Complete no longer changes before the resume position is
-                            // read. A range cancelled before its task started ends as a canceled task,
-                            // whose Wait throws.
-                            try {
-                                infoMax.Task.Wait();
-                            }
-                            catch(AggregateException) { }
-                            // What is left is read after the wait: the range went on until it stopped,
-                            // and may have finished, which leaves nothing to ask for.
-                            long pos = infoMax.Position + infoMax.Complete;
-                            if(infoMax.Overage > 0)
-                                info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
-                            return;
-                        }
-
-                        lock(infoMax.Length) {
-                            max = infoMax.Overage;
-                            // The range may have finished since it was picked.
-                            if(max == 0)
+                        // One finished range at a time picks the work to take over.
+                        lock(infos) {
+                            // Result is null when a range request or read failed; that fails the
+                            // download, so nothing is taken over.
+                            Info info = task.Result;
+                            if(info == null)
                                 return;
-                            // The finishing connection takes the upper half, rounded up: 7 remaining
-                            // bytes gives 4 to the new range and 3 kept.
-                            long maxLen = max - max / 2;
-                            // Shrinks the old range first, so the running loop stops at the new end
-                            // before the taken bytes are read twice.
-                            infoMax.Length.IncValue(-maxLen);
-                            long pos = infoMax.Position + (long) infoMax.Length;
-                            info.DownloadAsync(pos, maxLen).ContinueWith(onThreadCompleted);
+
+                            // 获取剩余最多的
+                            long max;
+                            Info infoMax = null;
+                            foreach(Info item in infos) {
+                                max = item.Overage;
+                                // Ranges that are cancelled or finished cannot be split.
+                                if(!item.IsCanceled && max != 0) {
+                                    if(infoMax == null)
+                                        infoMax = item;
+                                    else if(max > infoMax.Overage)
+                                        infoMax = item;
+                                }
+                            }
+
+                            if(infoMax == null)
+                                return;
+
+                            max = infoMax.Overage;
+
+                            // 最大速度小于当前结束项的速度则无意义分线程。
+                            if(info.MaxSpeed < infoMax.MaxSpeed)
+                                return;
+
+                            // 如果最大剩余文件小于结束项的最大速度则无意义分线程。
+                            if(max < info.MaxSpeed || info.MaxSpeed / 2 > infoMax.MaxSpeed) {
+                                // 不能分线程的操作
+                                // 只能结束资源所在线程，启动新的线程
+                                infoMax.CancelAsync();
+                                // Waits so that Complete no longer changes before the resume position is
+                                // read. A range cancelled before its task started ends as a canceled task,
+                                // whose Wait throws.
+                                try {
+                                    infoMax.Task.Wait();
+                                }
+                                catch(AggregateException) { }
+                                // What is left is read after the wait: the range went on until it stopped,
+                                // and may have finished, which leaves nothing to ask for.
+                                long pos = infoMax.Position + infoMax.Complete;
+                                if(infoMax.Overage > 0)
+                                    info.DownloadAsync(pos, infoMax.Overage).ContinueWith(onThreadCompleted);
+                                return;
+                            }
+
+                            lock(infoMax.Length) {
+                                max = infoMax.Overage;
+                                // The range may have finished since it was picked.
+                                if(max == 0)
+                                    return;
+                                // The finishing connection takes the upper half, rounded up: 7 remaining
+                                // bytes gives 4 to the new range and 3 kept.
+                                long maxLen = max - max / 2;
+                                // Shrinks the old range first, so the running loop stops at the new end
+                                // before the taken bytes are read twice.
+                                infoMax.Length.IncValue(-maxLen);
+                                long pos = infoMax.Position + (long) infoMax.Length;
+                                info.DownloadAsync(pos, maxLen).ContinueWith(onThreadCompleted);
+                            }
+                        }
+                    };
+
+                    for(int i = 0; i < infos.Count; i++) {
+                        // The range length is cast to int, which limits each initial range to
+                        // int.MaxValue bytes.
+                        int length = unchecked((int) average);
+                        if(extension > 0) {
+                            ++length;
+                            --extension;
+                        }
+
+                        infos[i].DownloadAsync(position, length).ContinueWith(onThreadCompleted);
+
+                        position += length;
+                    }
+
+                    Stopwatch sw = Stopwatch.StartNew();
+                    // The loop ends by counting written bytes, not by waiting on tasks, so every byte
+                    // of FileSize must arrive exactly once.
+                    while(complete < FileSize) {
+                        // A failed range ends the download with its error, as a failed length does;
+                        // CancelAsync ends it with OperationCanceledException.
+                        Info failed = infos.FirstOrDefault(item => item.Exception != null);
+                        if(failed != null)
+                            return failed.Exception.Message;
+                        cts.Token.ThrowIfCancellationRequested();
+
+                        BufferInfo buff;
+                        lock(bufferList)
+                            buff = bufferList.FirstOrDefault();
+
+                        if(buff == null)
+                            Thread.Sleep(20);
+                        else {
+                            // Chunks come in any order, so each write seeks to its own offset.
+                            fsw.Position = buff.Position;
+                            fsw.Write(buff.Data, 0, buff.Length);
+
+                            complete += buff.Length;
+
+                            lock(bufferList)
+                                bufferList.Remove(buff);
+
+                            Console.WriteLine(DoubleHelper.ToMaxDataUnit(complete / sw.Elapsed.TotalSeconds) + "/s");
                         }
                     }
-                };
 
-                for(int i = 0; i < infos.Count; i++) {
-                    // The range length is cast to int, which limits each initial range to
-                    // int.MaxValue bytes.
-                    int length = unchecked((int) average);
-                    if(extension > 0) {
-                        ++length;
-                        --extension;
-                    }
+                    if(computeMd5)
+                        md5 = Hash.Md5(fsw);
 
-                    infos[i].DownloadAsync(position, length).ContinueWith(onThreadCompleted);
-
-                    position += length;
+                    fsw.Flush();
                 }
 
-                Stopwatch sw = Stopwatch.StartNew();
-                // The loop ends by counting written bytes, not by waiting on tasks, so every byte
-                // of FileSize must arrive exactly once.
-                while(complete < FileSize) {
-                    // A failed range ends the download with its error, as a failed length does;
-                    // CancelAsync ends it with OperationCanceledException.
-                    Info failed = infos.FirstOrDefault(item => item.Exception != null);
-                    if(failed != null)
-                        return failed.Exception.Message;
-                    cts.Token.ThrowIfCancellationRequested();
+                // Writing goes to ".dl" first; the target is replaced only after the download
+                // finishes.
+                if(File.Exists(fileName))
+                    File.Delete(fileName);
+                File.Move(fileName + ".dl", fileName);
 
-                    BufferInfo buff;
-                    lock(bufferList)
-                        buff = bufferList.FirstOrDefault();
-
-                    if(buff == null)
-                        Thread.Sleep(20);
-                    else {
-                        // Chunks come in any order, so each write seeks to its own offset.
-                        fsw.Position = buff.Position;
-                        fsw.Write(buff.Data, 0, buff.Length);
-
-                        complete += buff.Length;
-
-                        lock(bufferList)
-                            bufferList.Remove(buff);
-
-                        Console.WriteLine(DoubleHelper.ToMaxDataUnit(complete / sw.Elapsed.TotalSeconds) + "/s");
-                    }
-                }
-
-                if(computeMd5)
-                    md5 = Hash.Md5(fsw);
-
-                fsw.Flush();
-            }
-
-            // Writing goes to ".dl" first; the target is replaced only after the download
-            // finishes.
-            if(File.Exists(fileName))
-                File.Delete(fileName);
-            File.Move(fileName + ".dl", fileName);
-
-            return md5;
+                return md5;
             }
             finally {
                 // However the download ends, its ranges stop, their connections close and the
