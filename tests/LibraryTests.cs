@@ -134,7 +134,7 @@ namespace sellavio.Tests
             using (var web = new JsonWebClient { BaseAddress = url })
             {
                 Assert.Null(web.DownloadString("fail"));
-                Assert.Equal("{\"error\":\"boom\"}", web.LastErrorString);
+                Assert.Equal(new[] { "{\"error\":\"boom\"}", "{\"error\":\"boom\"}" }, new[] { web.LastErrorString, web.LastErrorString });
                 Assert.Null(web.DownloadJson("text"));
                 Assert.IsType<JsonReaderException>(web.LastConvertError);
                 Assert.Null(await web.DownloadJsonTaskAsync<Dictionary<string, string>>("fail"));

@@ -127,8 +127,11 @@ namespace Bribevan {
             if(webex != null) {
                 var response = webex.Response as HttpWebResponse;
                 if(response != null) {
-                    using(var sr = new StreamReader(response.GetResponseStream(), this.Encoding))
-                        return sr.ReadToEnd();
+                    // The body can be read only once, so the first read keeps it on the exception.
+                    if(!webex.Data.Contains("ErrorString"))
+                        using(var sr = new StreamReader(response.GetResponseStream(), this.Encoding))
+                            webex.Data["ErrorString"] = sr.ReadToEnd();
+                    return (string)webex.Data["ErrorString"];
                 }
             }
 
