@@ -146,6 +146,12 @@ namespace sellavio.Tests
                 Assert.True(slow.Result == null && ((WebException)web.LastConvertError).Status == WebExceptionStatus.RequestCanceled);
                 Assert.Empty(web.Get<List<CookieWebClient>>("CloneList"));
                 release.Set();
+                // Clones made and disposed on many threads at once are all listed, then all gone.
+                var clones = new System.Collections.Concurrent.ConcurrentBag<JsonWebClient>();
+                Parallel.For(0, 5000, _ => clones.Add(web.Clone()));
+                Assert.Equal(5000, web.Get<List<CookieWebClient>>("CloneList").Count);
+                Parallel.ForEach(clones, c => c.Dispose());
+                Assert.Empty(web.Get<List<CookieWebClient>>("CloneList"));
             }
         }
 

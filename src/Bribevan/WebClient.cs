@@ -84,7 +84,9 @@ namespace Bribevan {
             this.Encoding = other.Encoding;
             this.BaseAddress = other.BaseAddress;
             this.CookieContainer = other.CookieContainer;
-            other.CloneList.Add(this);
+            // Clones are made and disposed on several threads at once, so the list is locked.
+            lock(other.CloneList)
+                other.CloneList.Add(this);
         }
         protected override WebRequest GetWebRequest(Uri address) {
             var request = base.GetWebRequest(address);
@@ -102,7 +104,9 @@ namespace Bribevan {
         protected override void Dispose(bool disposing) {
             // Cancelling first also disposes every clone still in use.
             CancelAsync();
-            Owner?.CloneList?.Remove(this);
+            if(Owner != null)
+                lock(Owner.CloneList)
+                    Owner.CloneList.Remove(this);
             base.Dispose(disposing);
         }
 
@@ -113,8 +117,9 @@ namespace Bribevan {
             this.IsCancel = true;
             base.CancelAsync();
             // Iterates backwards because each Dispose removes itself from this list.
-            for(var i = CloneList.Count - 1; i >= 0; i--)
-                CloneList[i].Dispose();
+            lock(CloneList)
+                for(var i = CloneList.Count - 1; i >= 0; i--)
+                    CloneList[i].Dispose();
         }
 
         /// <summary>
