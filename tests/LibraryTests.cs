@@ -123,6 +123,9 @@ namespace sellavio.Tests
                 dynamic json = web.UploadJson("echo", "{\"q\":1}");
                 Assert.Equal("{\"q\":1}", (string)json.body);
                 Assert.Equal("GET", (string)(await web.DownloadJsonTaskAsync("echo")).method);
+                // An async call sends the client's headers too.
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Equal("application/json", (await web.UploadJsonTaskAsync<Dictionary<string, string>>("echo", "{}"))["type"]);
             }
         }
 

@@ -77,13 +77,16 @@ namespace Bribevan {
         /// 克隆一个相同配置的示例。
         /// </summary>
         protected CookieWebClient(CookieWebClient other) {
-            // Clones share the cookie container, so cookies set by async calls reach the parent.
+            // Clones share the cookie container, so cookies set by async calls reach the parent; the
+            // headers are copied, so a clone's own headers stay its own.
             this.Owner = other;
             this.Proxy = other.Proxy;
             this.Timeout = other.Timeout;
             this.Encoding = other.Encoding;
             this.BaseAddress = other.BaseAddress;
             this.CookieContainer = other.CookieContainer;
+            this.Credentials = other.Credentials;
+            this.Headers.Add(other.Headers);
             // Clones are made and disposed on several threads at once, so the list is locked.
             lock(other.CloneList)
                 other.CloneList.Add(this);
