@@ -154,7 +154,9 @@ namespace Bribevan {
         public new string DownloadString(string address) {
             try {
                 // Errors are stored in LastError and null is returned instead of throwing;
-                // LastString keeps its previous value on failure.
+                // LastString keeps its previous value on failure. LastError is cleared first, so
+                // it holds this call's error only.
+                LastError = null;
                 return LastString = base.DownloadString(address);
             }
             catch(Exception ex) {
@@ -171,6 +173,7 @@ namespace Bribevan {
         /// <returns>服务器的响应数据.注：返回值将被记录到 <see cref="LastString"/> 中。</returns>
         public new string UploadString(string address, string data) {
             try {
+                LastError = null;
                 return LastString = base.UploadString(address, data);
             }
             catch(Exception ex) {
@@ -187,6 +190,7 @@ namespace Bribevan {
         /// <returns>服务器的响应数据.注：返回值将被记录到 <see cref="LastString"/> 中。</returns>
         public string UploadString(string address, NameValueCollection data) {
             try {
+                LastError = null;
                 var result = this.UploadValues(address, data);
                 return LastString = this.Encoding.GetString(result);
             }
