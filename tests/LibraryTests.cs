@@ -258,6 +258,16 @@ namespace sellavio.Tests
                 gate.Set();
                 Assert.True(ended.Wait(5000) && count == 7);
             }
+            // A handler that throws on a thread ends the walk as not completed.
+            using (var ended = new ManualResetEventSlim())
+            {
+                var failing = new EnumDirectory { ThreadMode = EnumDirectoryThreadMode.Multi };
+                var status = EnumDirectoryEndEventArgs.TaskStatus.Completed;
+                failing.EveryFile += (s, e) => throw new IOException();
+                failing.EnumEnd += (s, e) => { status = e.Status; ended.Set(); };
+                failing.Start(root);
+                Assert.True(ended.Wait(5000) && status == EnumDirectoryEndEventArgs.TaskStatus.Canceled && !failing.IsCompleted);
+            }
         }
 
         [Fact]

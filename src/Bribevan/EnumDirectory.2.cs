@@ -218,8 +218,9 @@ namespace Bribevan
             if (ThreadMode != default(EnumDirectoryThreadMode))
             {
                 // Child tasks are attached to this parent, and a parent completes only after its
-                // attached children. This lets End run after all nested folders are done.
-                MainTask = Task.Factory.StartNew(Main, path, Cancellation.Token).ContinueWith(t => End());
+                // attached children. This lets End run after all nested folders are done. A walk
+                // that threw ends as canceled, and MainTask keeps its exception.
+                MainTask = Task.Factory.StartNew(Main, path, Cancellation.Token).ContinueWith(t => { if (t.IsFaulted) Cancel(); End(); return t; }).Unwrap();
             }
             else
             {
