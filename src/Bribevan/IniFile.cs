@@ -32,7 +32,7 @@ namespace Bribevan
         /// <returns>返回文件读取的个数.</returns>
         [DllImport("kernel32.dll")]
         [SecurityCritical]
-        private static extern int GetPrivateProfileString(string section, string key, string Default, byte[] buffer, long size, string filePath);
+        private static extern int GetPrivateProfileString(string section, string key, string Default, byte[] buffer, int size, string filePath);
         /// <summary>
         /// 将Ini写入到文件中
         /// </summary>

@@ -213,9 +213,9 @@ static uint32_t copy_default(char *buf, uint32_t n, const char *def)
     return copy_string(buf, n, s, e - s);
 }
 
-/* C# passes size as a long (-1 from IniFile.Read); Windows reads it as a DWORD. */
+/* size is a DWORD, which C# passes as an int (-1 from IniFile.Read). */
 EXPORT int32_t GetPrivateProfileString(const char *section, const char *key, const char *def,
-                                       char *buffer, int64_t size, const char *path)
+                                       char *buffer, int32_t size, const char *path)
 {
     uint32_t n = (uint32_t)size, ret;
     if (!buffer || n == 0) return 0;
