@@ -372,7 +372,7 @@ namespace sellavio.Tests
             Assert.True(since.ToNow(true).TotalSeconds >= 60 && since.ToNow().TotalSeconds < 5);
             var locks = new StringListLocker();
             Assert.Equal(new[] { true, false, true, false }, new[] { locks.Lock("a"), locks.Lock("a"), locks.UnLock("a"), locks.UnLock("a") });
-            Assert.Equal(new long[] { 0x3412, 0x56781234, 0x20001, -1, -2, -32768, 0xABCD, 0x1234, 0x12, 0x34 }, new long[] { Bit.MakeWord(0x12, 0x34), Bit.MakeDword(0x1234, 0x5678), Bit.MakeLong(1, 2), Bit.MakeLong(-1, 1),
+            Assert.Equal(new long[] { 0x3412, 0x56781234, 0x20001, 0x1FFFF, -2, -32768, 0xABCD, 0x1234, 0x12, 0x34 }, new long[] { Bit.MakeWord(0x12, 0x34), Bit.MakeDword(0x1234, 0x5678), Bit.MakeLong(1, 2), Bit.MakeLong(-1, 1),
                 (-98304).HiWord(), (-98304).LoWord(), 0xABCD1234u.HiWord(), 0xABCD1234u.LoWord(), ((ushort)0x1234).HiByte(), ((ushort)0x1234).LoByte() });
         }
 

@@ -7,9 +7,9 @@ namespace Bribevan {
         /// 根据低字word和高字word组成一个新的long。
         /// </summary>
         public static int MakeLong(int loWord, int hiWord) {
-            // loWord is not masked, so a negative low word sets the high 16 bits too; MakeLong(-1,
-            // 1) gives -1.
-            return ((hiWord << 16) | loWord);
+            // Only loWord's low 16 bits are taken, as in MAKELONG, so a negative low word does not
+            // set the high half; MakeLong(-1, 1) gives 0x1FFFF.
+            return ((hiWord << 16) | (loWord & 0xffff));
         }
 
         /// <summary>
