@@ -180,7 +180,7 @@ namespace Bribevan {
             ip.GetNetwork(mask, out uint nNetwork, out uint nBroadcast);
             do {
                 // Increments before the first test, so the network address itself is never
-                // returned; the last candidate is the broadcast address itself.
+                // returned; the last candidate is the one below the broadcast address.
                 ++nNetwork;
 
                 // Converts back to network order before building the address.
@@ -191,9 +191,9 @@ namespace Bribevan {
                 if(pingTimeOut == 0 || Ping(addr, pingTimeOut) < 0)
                     return addr;
 
-            } while(nNetwork < nBroadcast);
+            } while(nNetwork + 1 < nBroadcast);
 
-            // Reached only when every address up to the broadcast answered the ping.
+            // Reached only when every host address below the broadcast answered the ping.
             throw new Exception("没有可能用的IP地址。");
         }
 
