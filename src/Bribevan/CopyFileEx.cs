@@ -240,10 +240,9 @@ namespace Bribevan
             }
         }
         /// <summary>复制文件（复制异步）</summary>
-        public async void CopyFileTaskAsync(string source, string destination)
+        public async Task CopyFileTaskAsync(string source, string destination)
         {
-            // async void: an exception thrown by CopyFile here cannot be awaited or caught by the
-            // caller.
+            // An exception thrown by CopyFile ends the returned task, where the caller can see it.
             await Task.Factory.StartNew(() => CopyFile(source, destination));
         }
         /// <summary>暂停操作（异步）</summary>
