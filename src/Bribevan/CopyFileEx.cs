@@ -227,6 +227,8 @@ namespace Bribevan
             // have no effect on that copy.
             CopyProgressDelegate progressMethod = Progress == null ? null : new CopyProgressDelegate(CopyProgressMethod);
 
+            // A new copy's speeds start from its own start, not the last copy's last callback.
+            LastTime = TimeSpan.Zero;
             stopwatch.Restart();
             if (CopyFileExApi(source, Destination, progressMethod, IntPtr.Zero, IntPtr.Zero, Options))
             {
@@ -238,6 +240,8 @@ namespace Bribevan
                 // nothing may run between the call and this line.
                 Completed?.Invoke(this, new CompletedEventArgs(new Win32Exception()));
             }
+            // A cancel stops this copy only; the next one starts uncancelled.
+            cancel.SetValue(false);
         }
         /// <summary>复制文件（复制异步）</summary>
         public async Task CopyFileTaskAsync(string source, string destination)
@@ -258,8 +262,7 @@ namespace Bribevan
         /// <summary>取消操作（异步）</summary>
         public void CancelTaskAsync()
         {
-            // Cancel is never reset, so a later copy on this instance that has a Progress handler
-            // is cancelled at its first callback.
+            // Cancel holds until the copy that it stops (the running or the next one) has ended.
             cancel.SetValue(true);
             ResumeTaskAsync();
         }
