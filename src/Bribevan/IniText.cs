@@ -47,9 +47,9 @@ namespace Bribevan
         /// <param name="caseSensitive">是否区分key的大小写</param>
         public IniText(string iniPath, Encoding encoding, bool caseSensitive) : base(iniPath)
         {
-            // One comparer serves both section names and keys. Case-sensitive mode compares by
-            // current culture; otherwise it is ordinal and ignores case.
-            comparer = caseSensitive ? StringComparer.CurrentCulture : StringComparer.OrdinalIgnoreCase;
+            // One comparer serves both section names and keys. Both modes are ordinal; only one
+            // ignores case.
+            comparer = caseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
             Sections = new Dictionary<string, Dictionary<string, string>>(comparer);
             FileEncoding = encoding;
             if (!this.Exists()) return;
