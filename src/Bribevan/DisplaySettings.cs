@@ -70,7 +70,10 @@ namespace Bribevan {
             public Int32 dmPanningHeight;
         }
 
-        public void ChangeResolution(Int32 width, Int32 height) {
+        /// <summary>
+        /// Returns the DISP_CHANGE_* result, DISP_CHANGE_FAILED when the current mode cannot be read.
+        /// </summary>
+        public Int32 ChangeResolution(Int32 width, Int32 height) {
             // dmSize must be filled in before EnumDisplaySettings, which uses it to know how much
             // of the structure it may write.
             DEVMODE defaultMode = new DEVMODE {
@@ -104,7 +107,9 @@ namespace Bribevan {
                             break;
                     }
                 }
+                return lngResult;
             }
+            return DISP_CHANGE_FAILED;
         }
     }
 }
