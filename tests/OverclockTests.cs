@@ -105,19 +105,24 @@ namespace sellavio.Tests
             try
             {
                 using (new ConsoleStub(Path.GetFullPath("no-oc.json")))
-                using (var form = App.LogIn())
                 {
-                    form.Query();
+                    // A window of its own for each rig: the program reuses the dialog, and Mono
+                    // does not always raise its Shown (which loads the rig) again.
                     int Cards(int id, Func<SingleOverclockForm, Control[]> controls)
                     {
                         var cards = -1;
-                        form.SelectIds(id);
-                        using (new Modals(Ui.When(f => controls((SingleOverclockForm)f) != null && !form.sellavio.Visible, f =>
+                        var until = DateTime.Now.AddSeconds(20);
+                        using (var form = App.LogIn())
                         {
-                            cards = controls((SingleOverclockForm)f).Count(c => c != null);
-                            f.DialogResult = DialogResult.Cancel;
-                        })))
-                            form.Raise("SingleOverClockMenuItem_Click");
+                            form.Query();
+                            form.SelectIds(id);
+                            using (new Modals(Ui.When(f => DateTime.Now > until || controls((SingleOverclockForm)f) != null && !form.sellavio.Visible, f =>
+                            {
+                                cards = controls((SingleOverclockForm)f)?.Count(c => c != null) ?? -1;
+                                f.DialogResult = DialogResult.Cancel;
+                            })))
+                                form.Raise("SingleOverClockMenuItem_Click");
+                        }
                         return cards;
                     }
                     Assert.Equal(4, Cards(1001, f => f.AmdOverClockControls));
