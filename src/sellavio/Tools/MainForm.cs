@@ -326,13 +326,13 @@ namespace sellavio.Tools
 
         private void PageSwitchComboBox_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            var pages = (NameId)PageSwitchComboBox.SelectedItem;
+            var page = (NameId)PageSwitchComboBox.SelectedItem;
             // Choosing the current page again does nothing. Other choices change lastQuery.Page,
             // which the automatic de-clock loop also reuses.
-            if (pages.Id != lastQuery.Page)
+            if (page.Id != lastQuery.Page)
             {
                 MinerListView.ItemsClear();
-                lastQuery.Page = pages.Id;
+                lastQuery.Page = page.Id;
                 sellavio.ShowDialog(() =>
                 {
                     sellavio.SetProgress(0, 1);
@@ -382,26 +382,26 @@ namespace sellavio.Tools
                 // The minimums start from these values. If every GPU reads above 300 M/s, the
                 // minimum still shows 300.00. An empty mons array shows the start values, for
                 // example 300.00-0.00.
-                var mincontig = 300.0;
+                var min = 300.0;
                 var max = 0.0;
-                var mintempcontig = 511;
+                var mintemp = 511;
                 var maxtemp = 0;
-                var minfancontig = 100;
+                var minfan = 100;
                 var maxfan = 0;
                 for (var i = 0; i < e.mons.Length; i++)
                 {
                     var mon = e.mons[i].mon;
                     sum += mon;
-                    if (mon < mincontig) mincontig = mon;
+                    if (mon < min) min = mon;
                     if (mon > max) max = mon;
                     if (mon < 1) e.Is0++;
                     // Unparseable temperature or fan text counts as 0 and pulls the minimum down
                     // to 0.
                     var itemp = StringHelper.ToInt32(e.mons[i].tempstr, 0);
-                    if (itemp < mintempcontig) mintempcontig = itemp;
+                    if (itemp < mintemp) mintemp = itemp;
                     if (itemp > maxtemp) maxtemp = itemp;
                     var ifan = StringHelper.ToInt32(e.mons[i].fanstr, 0);
-                    if (ifan < minfancontig) minfancontig = ifan;
+                    if (ifan < minfan) minfan = ifan;
                     if (ifan > maxfan) maxfan = ifan;
                     monstr += $"{"GPU" + i + ":",6}{mon,8:f2}M/s {itemp}℃ {ifan}%\n";
                 }
@@ -409,11 +409,11 @@ namespace sellavio.Tools
                 // 0.5 with GPUs summing to 120.3 shows 120.3. A total of 0 stays 0.
                 if (e.Hash > 0 && e.Hash < 1) e.Hash = sum;
 
-                item.SubItems[6].Text = $"{mincontig:f2}-{max:f2}";
-                item.SubItems[6].ForeColor = mincontig < 1 ? Color.Red : WindowTextColor;
-                item.SubItems[7].Text = $"{mintempcontig}-{maxtemp}";
+                item.SubItems[6].Text = $"{min:f2}-{max:f2}";
+                item.SubItems[6].ForeColor = min < 1 ? Color.Red : WindowTextColor;
+                item.SubItems[7].Text = $"{mintemp}-{maxtemp}";
                 item.SubItems[7].ForeColor = maxtemp > 80 ? Color.Red : WindowTextColor;
-                item.SubItems[8].Text = $"{minfancontig}-{maxfan}";
+                item.SubItems[8].Text = $"{minfan}-{maxfan}";
             }
             item.SubItems[5].Text = e.Hash.ToString();
             var strlabel = string.Empty;
@@ -570,17 +570,17 @@ namespace sellavio.Tools
         private void GetSelectedMiners(out MinerInfo[] miners, out int[] ids)
         {
             // ids is filled in the same order as miners, so the two arrays line up by index.
-            var miners1 = new List<MinerInfo>();
-            var ids1 = new List<int>();
+            var minerList = new List<MinerInfo>();
+            var idList = new List<int>();
             foreach (int i in MinerListView.SelectedIndices)
             {
                 var tag = MinerListView.Items[i].Tag as MinerInfo;
-                miners1.Add(tag);
-                ids1.Add(tag.MinersID);
+                minerList.Add(tag);
+                idList.Add(tag.MinersID);
             }
 
-            miners = miners1.ToArray();
-            ids = ids1.ToArray();
+            miners = minerList.ToArray();
+            ids = idList.ToArray();
         }
 
         /// <summary>
@@ -1020,12 +1020,12 @@ namespace sellavio.Tools
                     foreach (var miner in miners)
                     {
                         if (sellavio.IsCanceled) return;
-                        var noip = miner.ToString();
+                        var nameOrIp = miner.ToString();
                         // Rigs are handled one after another, and each waits for its GPU list.
                         sellavio.GetGpusTaskAsync(miner, false).Wait();
                         if ((miner.Gpus?.Length ?? 0) != 0)
                         {
-                            sellavio.SetLabel($"正在向服务器提交{noip}新的超频信息...");
+                            sellavio.SetLabel($"正在向服务器提交{nameOrIp}新的超频信息...");
                             string result = null;
                             bool isSetStop = false;
                             acs.Clear();
@@ -1117,15 +1117,15 @@ namespace sellavio.Tools
                             // 提交新配置
                             if (!isSetStop)
                                 result = sellavio.SetAmdOverClock(miner.MinersID, JsonConvert.SerializeObject(acs));
-                            log.Append($"{noip,-10} -> {acstr}{result}");
-                            sellavio.IncProgress($"{noip} -> {result}", true);
+                            log.Append($"{nameOrIp,-10} -> {acstr}{result}");
+                            sellavio.IncProgress($"{nameOrIp} -> {result}", true);
                         }
                         else
                         {
                             // A cancel during the GPU fetch ends the run before a failure is
                             // reported.
                             if (sellavio.IsCanceled) return;
-                            sellavio.IncProgress($"{noip}的显卡信息获取失败...", true);
+                            sellavio.IncProgress($"{nameOrIp}的显卡信息获取失败...", true);
                         }
                     }
 
@@ -1170,8 +1170,8 @@ namespace sellavio.Tools
                                 sellavio.SetLabel($@"正在从服务器获取{miner}矿机信息...", false);
                                 Task.WaitAll(sellavio.GetOverClockTaskAsync(miner, false));
                                 var acs = new AmdOverClock[miner.GpuCount];
-                                var count0 = 0;
-                                var z0 = string.Empty;
+                                var loweredCount = 0;
+                                var noHashLabel = string.Empty;
                                 for (var i = 0; i < acs.Length; i++)
                                 {
                                     // Each GPU takes its own saved settings when present and
@@ -1197,23 +1197,23 @@ namespace sellavio.Tools
                                             core -= 25;
                                             mem = 500;
                                             // Once the core would fall below 1000, the GPU is left
-                                            // at its saved settings and only named in z0. It does
-                                            // not count toward count0.
+                                            // at its saved settings and only named in noHashLabel. It does
+                                            // not count toward loweredCount.
                                             if (core < 1000)
                                             {
-                                                z0 += $"GPU{i}无算力,";
+                                                noHashLabel += $"GPU{i}无算力,";
                                                 continue;
                                             }
                                         }
                                         acs[i].CORE_CLOCK = core.ToString();
                                         acs[i].MEM_CLOCK = mem.ToString();
-                                        count0++;
+                                        loweredCount++;
                                     }
                                 }
-                                // A count0 of zero means every zero-hashrate GPU is already at the
+                                // A loweredCount of zero means every zero-hashrate GPU is already at the
                                 // floor. The rig then gets a label listing them, such as
                                 // "GPU1无算力,GPU3无算力", and is not rebooted.
-                                if (count0 > 0)
+                                if (loweredCount > 0)
                                 {
                                     // The whole array is submitted. GPUs that still hash, and GPUs
                                     // skipped at the floor, are sent back with the settings they
@@ -1224,7 +1224,7 @@ namespace sellavio.Tools
                                 }
                                 else
                                 {
-                                    sellavio.MillLabelSet(z0.TrimEnd(','), new[] { miner.MinersID });
+                                    sellavio.MillLabelSet(noHashLabel.TrimEnd(','), new[] { miner.MinersID });
                                     sellavio.IncProgress($"{miner}无法再降频了。", true);
                                 }
                             }
@@ -1280,8 +1280,8 @@ namespace sellavio.Tools
                     foreach (var miner in miners)
                     {
                         if (sellavio.IsCanceled) return;
-                        var noip = miner.ToString();
-                        sellavio.SetLabel($"正在取得{noip}的矿机信息...");
+                        var nameOrIp = miner.ToString();
+                        sellavio.SetLabel($"正在取得{nameOrIp}的矿机信息...");
                         // Saved overclock data is fetched only in OneHigh mode, the only branch
                         // that reads Nvidia_OC.
                         Task[] tasks = new Task[OneHigh ? 2 : 1];
@@ -1290,7 +1290,7 @@ namespace sellavio.Tools
                         Task.WaitAll(tasks);
                         if ((miner.Gpus?.Length ?? 0) != 0)
                         {
-                            sellavio.SetLabel($"正在向服务器提交{noip}新的超频信息...");
+                            sellavio.SetLabel($"正在向服务器提交{nameOrIp}新的超频信息...");
                             string result = null;
                             bool isSet = false;
                             bool isSetStop = false;
@@ -1321,14 +1321,14 @@ namespace sellavio.Tools
                                             }
                                             else
                                             {
-                                                var c1 = StringHelper.ToInt32(oc.CLOCK, -1);
-                                                var m1 = StringHelper.ToInt32(oc.MEM, -1);
-                                                var p1 = StringHelper.ToInt32(oc.PLIMIT, -1);
-                                                if (c1 > clock || m1 > mem || p1 < plimit)
+                                                var savedClock = StringHelper.ToInt32(oc.CLOCK, -1);
+                                                var savedMem = StringHelper.ToInt32(oc.MEM, -1);
+                                                var savedPlimit = StringHelper.ToInt32(oc.PLIMIT, -1);
+                                                if (savedClock > clock || savedMem > mem || savedPlimit < plimit)
                                                 {
                                                     isSet = true;
-                                                    acs.Add(new NvidiaOverClock(i, Math.Min(clock, c1),
-                                                        Math.Min(mem, m1), fan, Math.Max(plimit, p1)));
+                                                    acs.Add(new NvidiaOverClock(i, Math.Min(clock, savedClock),
+                                                        Math.Min(mem, savedMem), fan, Math.Max(plimit, savedPlimit)));
                                                 }
                                             }
                                         }
@@ -1351,14 +1351,14 @@ namespace sellavio.Tools
                             // 提交新配置
                             if (!isSetStop && (!OneHigh || isSet))
                                 result = sellavio.SetNvidiaOverClock(miner.MinersID, JsonConvert.SerializeObject(acs));
-                            log.Append($"{noip,-10} -> {acstr}{result}");
-                            sellavio.IncProgress($"{noip} -> {result}", true);
+                            log.Append($"{nameOrIp,-10} -> {acstr}{result}");
+                            sellavio.IncProgress($"{nameOrIp} -> {result}", true);
                         }
                         else
                         {
                             if (sellavio.IsCanceled) return;
-                            log.Append($"{noip,-10} -> 显卡信息获取失败!");
-                            sellavio.IncProgress($"{noip}的显卡信息获取失败...", true);
+                            log.Append($"{nameOrIp,-10} -> 显卡信息获取失败!");
+                            sellavio.IncProgress($"{nameOrIp}的显卡信息获取失败...", true);
                         }
                     }
 
@@ -1372,14 +1372,14 @@ namespace sellavio.Tools
         /// </summary>
         private void UpdateConfigMenuItem_Click(object sender, EventArgs e)
         {
-            string sbre = null;
+            string result = null;
             GetSelectedMinerIds(out var ids);
             sellavio.ShowDialog(() =>
             {
                 sellavio.SetProgress("正在向服务器提交请求: 下发配置...", 0, 1);
-                sbre = sellavio.UpdateConfig(ids);
+                result = sellavio.UpdateConfig(ids);
             });
-            MessageBox.Show(this, sbre);
+            MessageBox.Show(this, result);
         }
 
         /// <summary>
