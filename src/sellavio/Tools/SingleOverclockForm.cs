@@ -18,7 +18,7 @@ namespace sellavio.Tools
         public SingleOverclockForm()
         {
             InitializeComponent();
-            var list1 = new List<OverClock>();
+            var list = new List<OverClock>();
             DefaultOverClocks = new OverClock[]
                 {
                     new("请选择", 0),
@@ -38,16 +38,16 @@ namespace sellavio.Tools
                     new("P104-100 100,1300,150", -3) { Nv_CLOCK = "100", Nv_MEM = "1300", Nv_PLIMIT = "150", Nv_FAN = "90" },
                     new("从服务器重新获取列表。", -2),
                 };
-            list1.AddRange(DefaultOverClocks);
+            list.AddRange(DefaultOverClocks);
             // Bound to a copy, so that a later reload can rebuild the list from DefaultOverClocks
             // plus the server templates.
-            OverClocksComboBox.DataSource = list1;
+            OverClocksComboBox.DataSource = list;
         }
         /// <summary>
         /// Index of the first card whose hash is below 1, or -1 when every card is hashing.
         /// </summary>
-        int is0 = 0;
-        bool isHash0 = false;
+        int firstZeroHashIndex = 0;
+        bool anyZeroHash = false;
         readonly OverClock[] DefaultOverClocks;
         public MinerInfo miner;
         public Client sellavio;
@@ -87,20 +87,20 @@ namespace sellavio.Tools
                     this.sellavio.GetOverClockTaskAsync(this.miner, true)
                 );
                 // Only the AMD loop sets this, so it stays false for Nvidia rigs.
-                this.isHash0 = false;
+                this.anyZeroHash = false;
                 if (this.miner.GpuCount > 0)
                 {
                     NumericUpDown setFocus = null;
                     this.SafeInvoke(() =>
                     {
-                        this.is0 = -1;
+                        this.firstZeroHashIndex = -1;
                         this.crrControl = 0;
                         this.crrTabIndex = -1;
                         // Stays true only when every card matches the one before it and no card up
                         // to that point is at zero hash. For example, three cards with equal
                         // settings that are all hashing give true. A single card always gives
                         // true.
-                        bool b = true;
+                        bool sameSettings = true;
                         if (this.miner.GpuBrand == GpuBrand.amd)
                         {
                             var preOC = this.miner.Amd_OC ?? new AmdOverClock(-1);
@@ -116,11 +116,11 @@ namespace sellavio.Tools
                                 // "0".
                                 var mon = (this.miner.mons?.Length ?? 0) <= i ? 0d : this.miner.mons[i].mon;
                                 var tempstr = (this.miner.mons?.Length ?? 0) <= i ? "0" : this.miner.mons[i].tempstr;
-                                this.isHash0 |= mon < 1;
-                                if (this.is0 < 0 && mon < 1)
-                                    this.is0 = i;
+                                this.anyZeroHash |= mon < 1;
+                                if (this.firstZeroHashIndex < 0 && mon < 1)
+                                    this.firstZeroHashIndex = i;
                                 if (i > 0)
-                                    b = b && this.is0 < 0 && this.AmdOverClocks[i] == preOC;
+                                    sameSettings = sameSettings && this.firstZeroHashIndex < 0 && this.AmdOverClocks[i] == preOC;
                                 preOC = this.AmdOverClocks[i];
                                 var str = $"GPU{i} {this.miner.Gpus[i]}";
                                 this.AmdOverClockControls[i] = new AmdOverclockControl(this, str, mon, tempstr, this.AmdOverClocks[i]);
@@ -133,11 +133,11 @@ namespace sellavio.Tools
                             // Opens the first zero-hash card, or GPU0. This raises Title_Click,
                             // which sets crrControl, so the focus target on the next line depends
                             // on this call.
-                            this.AmdOverClockControls[this.is0 >= 0 ? this.is0 : 0].Title.PerformClick();
+                            this.AmdOverClockControls[this.firstZeroHashIndex >= 0 ? this.firstZeroHashIndex : 0].Title.PerformClick();
                             setFocus = this.AmdOverClockControls[this.crrControl].MemClock;
                             // A reboot is preselected whenever any AMD card reports a hash below
                             // 1.
-                            if (this.isHash0)
+                            if (this.anyZeroHash)
                                 this.RebootCheckBox.Checked = true;
                         }
                         else if (this.miner.GpuBrand == GpuBrand.nvidia)
@@ -150,13 +150,12 @@ namespace sellavio.Tools
                                 this.NvidiaOverClocks[i] = (this.miner.Nvidia_OC?.Nvidia_Single_OC?.Length ?? 0) > i ? this.miner.Nvidia_OC.Nvidia_Single_OC[i] : (this.miner.Nvidia_OC ?? new NvidiaOverClock(-1)).Clone(i);
                                 var mon = (this.miner.mons?.Length ?? 0) <= i ? 0d : this.miner.mons[i].mon;
                                 var tempstr = (this.miner.mons?.Length ?? 0) <= i ? "0" : this.miner.mons[i].tempstr;
-                                if (this.is0 < 0 && mon < 1)
-                                    this.is0 = i;
+                                if (this.firstZeroHashIndex < 0 && mon < 1)
+                                    this.firstZeroHashIndex = i;
                                 if (i > 0)
-                                    b = b && this.is0 < 0 && this.NvidiaOverClocks[i] == preOC;
+                                    sameSettings = sameSettings && this.firstZeroHashIndex < 0 && this.NvidiaOverClocks[i] == preOC;
                                 preOC = this.NvidiaOverClocks[i];
-                                var g = this.miner.Gpus?[i];
-                                var str = $"GPU{i} {g}";
+                                var str = $"GPU{i} {this.miner.Gpus?[i]}";
                                 this.NvidiaOverClockControls[i] = new NvidiaOverclockControl(this, str, mon, tempstr, this.NvidiaOverClocks[i]);
                                 this.NvidiaOverClockControls[i].Title.Click += this.Title_Click;
                             }
@@ -164,7 +163,7 @@ namespace sellavio.Tools
                             {
                                 this.GpuPanel.Controls.Add(this.NvidiaOverClockControls[i]);
                             }
-                            this.NvidiaOverClockControls[this.is0 >= 0 ? this.is0 : 0].Title.PerformClick();
+                            this.NvidiaOverClockControls[this.firstZeroHashIndex >= 0 ? this.firstZeroHashIndex : 0].Title.PerformClick();
                             setFocus = this.NvidiaOverClockControls[this.crrControl].Plimit;
                         }
                         else
@@ -173,7 +172,7 @@ namespace sellavio.Tools
                             this.Close();
                             return;
                         }
-                        this.AdjustTogether.Checked = b;
+                        this.AdjustTogether.Checked = sameSettings;
                         // Called directly because assigning an unchanged Checked value does not
                         // raise CheckedChanged.
                         this.AdjustTogether_CheckedChanged(sender, e);
@@ -228,8 +227,8 @@ namespace sellavio.Tools
             // away, so the combo box acts as a command menu.
             var oc = (OverClock)this.OverClocksComboBox.SelectedItem;
             this.OverClocksComboBox.SelectedIndex = 0;
-            var info = oc.UserOCsID;
-            if (info == -2)
+            var id = oc.UserOCsID;
+            if (id == -2)
             {
                 this.sellavio.ShowDialog(() =>
                 {
@@ -241,23 +240,23 @@ namespace sellavio.Tools
                 // Posted rather than sent, so the drop-down reopens after this handler returns.
                 WinApi.PostMessage(this.OverClocksComboBox.Handle, ComboBoxMessages.ShowDropDown, 1, 0);
             }
-            else if (info != 0)
+            else if (id != 0)
             {
                 Control.ControlCollection cc = null;
                 if (this.miner.GpuBrand == GpuBrand.amd)
                 {
                     var ctr = this.AmdOverClockControls[this.crrControl];
                     cc = ctr.panel.Controls;
-                    ctr.SetValue((AmdOverClock)oc);
+                    ctr.SetValue(oc);
                 }
                 else if (this.miner.GpuBrand == GpuBrand.nvidia)
                 {
                     var ctr = this.NvidiaOverClockControls[this.crrControl];
                     cc = ctr.panel.Controls;
-                    ctr.SetValue((NvidiaOverClock)oc);
+                    ctr.SetValue(oc);
                 }
                 // Applying a template while any card is at zero hash leaves joint adjustment off.
-                if (this.isHash0)
+                if (this.anyZeroHash)
                     this.AdjustTogether.Checked = false;
                 foreach (var c in cc)
                 {
