@@ -238,17 +238,16 @@ namespace sellavio.Tools
 
 		private void ReadOther_SelectionChangeCommitted(object sender, EventArgs e)
 		{
-			NameId ni = (NameId)this.ReadOther.SelectedItem;
-			int Id = ni.Id;
+			int id = ((NameId)this.ReadOther.SelectedItem).Id;
 
-			if (Id >= 0)
+			if (id >= 0)
 			{
 				// Going back to the placeholder lets the same card be picked again.
 				this.ReadOther.SelectedIndex = 0;
 
 				// SetValue fires the ValueChanged handlers. The copied values are written to this
 				// card's OC and, with AdjustTogether on, sent to every card.
-				this.SetValue(this.parent.AmdOverClockControls[Id].OC);
+				this.SetValue(this.parent.AmdOverClockControls[id].OC);
 			}
 		}
 

@@ -45,16 +45,16 @@ namespace sellavio.Tools
             // Made without a parent form, the control never writes its edits to OC itself. A
             // negative value means unset, stored as an empty string.
             var oc = ocControl.OC;
-            oc.CORE_CLOCK = Text0(ocControl.CoreClock);
-            oc.CORE_VDDC = Text0(ocControl.CoreVddc);
-            oc.CORE_STATE = Text0(ocControl.CoreState);
-            oc.MEM_CLOCK = Text0(ocControl.MemClock);
-            oc.MEM_VDDC = Text0(ocControl.MemVddc);
-            oc.MEM_STATE = Text0(ocControl.MemState);
-            oc.FAN = Text0(ocControl.Fan);
+            oc.CORE_CLOCK = ValueOrEmpty(ocControl.CoreClock);
+            oc.CORE_VDDC = ValueOrEmpty(ocControl.CoreVddc);
+            oc.CORE_STATE = ValueOrEmpty(ocControl.CoreState);
+            oc.MEM_CLOCK = ValueOrEmpty(ocControl.MemClock);
+            oc.MEM_VDDC = ValueOrEmpty(ocControl.MemVddc);
+            oc.MEM_STATE = ValueOrEmpty(ocControl.MemState);
+            oc.FAN = ValueOrEmpty(ocControl.Fan);
         }
 
-        private static string Text0(NumericUpDown nud)
+        private static string ValueOrEmpty(NumericUpDown nud)
         {
             return nud.Value < 0 ? string.Empty : nud.Value.ToString();
         }

@@ -77,16 +77,16 @@ namespace sellavio.Tools
         private void SaveCurrent()
         {
             if (current == null) return;
-            current.CORE_CLOCK = Text0(ocControl.CoreClock);
-            current.CORE_VDDC = Text0(ocControl.CoreVddc);
-            current.CORE_STATE = Text0(ocControl.CoreState);
-            current.MEM_CLOCK = Text0(ocControl.MemClock);
-            current.MEM_VDDC = Text0(ocControl.MemVddc);
-            current.MEM_STATE = Text0(ocControl.MemState);
-            current.FAN = Text0(ocControl.Fan);
+            current.CORE_CLOCK = ValueOrEmpty(ocControl.CoreClock);
+            current.CORE_VDDC = ValueOrEmpty(ocControl.CoreVddc);
+            current.CORE_STATE = ValueOrEmpty(ocControl.CoreState);
+            current.MEM_CLOCK = ValueOrEmpty(ocControl.MemClock);
+            current.MEM_VDDC = ValueOrEmpty(ocControl.MemVddc);
+            current.MEM_STATE = ValueOrEmpty(ocControl.MemState);
+            current.FAN = ValueOrEmpty(ocControl.Fan);
         }
 
-        private static string Text0(NumericUpDown nud)
+        private static string ValueOrEmpty(NumericUpDown nud)
         {
             return nud.Value < 0 ? string.Empty : nud.Value.ToString();
         }
