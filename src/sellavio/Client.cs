@@ -417,10 +417,10 @@ namespace sellavio {
         /// 通过通用方法上传结果
         /// </summary>
         /// <param name="address">接口地址</param>
-        /// <param name="miners">矿机编号数组</param>
+        /// <param name="ids">矿机编号数组</param>
         /// <returns>错误信息</returns>
-        private string UploadString(string address, params int[] miners) {
-            return UploadString(address, IdsToNameValue(miners));
+        private string UploadString(string address, params int[] ids) {
+            return UploadString(address, IdsToNameValue(ids));
         }
 
         /// <summary>
@@ -731,9 +731,9 @@ namespace sellavio {
         /// <summary>
         /// 离线矿机列表恢复
         /// </summary>
-        /// <param name="ids">矿机编号</param>
-        public string RecoverRigs(params MinerInfo[] ids) {
-            var data = new JObject { { "rigIdList", new JArray(Array.ConvertAll(ids, m => m.MinersID)) } };
+        /// <param name="miners">矿机编号</param>
+        public string RecoverRigs(params MinerInfo[] miners) {
+            var data = new JObject { { "rigIdList", new JArray(Array.ConvertAll(miners, m => m.MinersID)) } };
             return UploadString("RecoverRigs", data);
         }
 

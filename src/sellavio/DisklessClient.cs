@@ -98,17 +98,17 @@ namespace sellavio
         {
             var login = Login();
             if (login != null) return login.errorMessage;
-            var ok = await UploadJsonTaskAsync<MinerSosResult>("minersos", "");
-            if (ok.result != null)
+            var reply = await UploadJsonTaskAsync<MinerSosResult>("minersos", "");
+            if (reply.result != null)
             {
-                foreach (var v in ok.result)
+                foreach (var v in reply.result)
                 {
                     v.client = this;
                     OnEveryMiner(v);
                 }
                 return null;
             }
-            return ok.errorMessage;
+            return reply.errorMessage;
         }
 
 

@@ -425,8 +425,8 @@ namespace sellavio
                 if (str.Length > 0)
                 {
                     wait.Append(str);
-                    int startIndex2 = Math.Min(startIndex, wait.Length);
-                    LastStr = wait.ToString(startIndex2, wait.Length - startIndex2);
+                    int clampedStart = Math.Min(startIndex, wait.Length);
+                    LastStr = wait.ToString(clampedStart, wait.Length - clampedStart);
                     index = StringHelper.Matchs(wait.ToString(), StringMatchs.IgnoreCaseContains, anyOf);
                 }
                 if (index >= 0) break;
@@ -548,7 +548,7 @@ namespace sellavio
             string ip = null;
             string sysVersion = null;
             string minerName = null;
-            foreach (var item in LastStr.Split('\r', '\n').Where(v => !string.IsNullOrWhiteSpace(v) && !v.Contains("===")).Select(v => new { line = v, trimValue = v.Trim() }).Select(a => a.line))
+            foreach (var item in LastStr.Split('\r', '\n').Where(v => !string.IsNullOrWhiteSpace(v) && !v.Contains("===")))
             {
                 if (IsCanceled) return false;
                 if (ip == null)
@@ -578,17 +578,17 @@ namespace sellavio
                 }
                 if (!(minerName == null))
                 { continue; }
-                if (item.Mid("\u0007kkos@", ":~$", out string trimValue2))
+                if (item.Mid("\u0007kkos@", ":~$", out string promptName))
                 {
-                    minerName = trimValue2.Trim().ToLower();
+                    minerName = promptName.Trim().ToLower();
                     if (minerName != "" && minerName != "sellavio")
                     {
-                        string minerName1 = miner.Name;
-                        if (minerName1 == null)
+                        string listName = miner.Name;
+                        if (listName == null)
                         {
                             miner.Name = minerName;
                         }
-                        else if (!minerName.EndsWith(minerName1, StringComparison.OrdinalIgnoreCase))
+                        else if (!minerName.EndsWith(listName, StringComparison.OrdinalIgnoreCase))
                         {
                             miner.Name = minerName;
                             if (System.Windows.Forms.MessageBox.Show(this, "列表显示的矿机名和PuTTY显示的矿机名不一致，\n列表: " + miner.OldName + $"\nPuTTY: {miner}" + "\n选择“确定”继续运行，选择“取消”终止PuTTY。", "提示！",
@@ -610,22 +610,21 @@ namespace sellavio
         {
             if (IsCanceled) return false;
             if (miner == null) return true;
-            string ip = null;
+            string minerName = null;
             string macAddress = null;
             string sysVersion = null;
             foreach (var item in LastStr.Split('\r', '\n')
-                .Where(v => !string.IsNullOrWhiteSpace(v) && !v.Contains("=====") && !v.Contains(" -"))
-                .Select(v => new { line = v, trimValue = v.Trim() }).Select(a => a.line))
+                .Where(v => !string.IsNullOrWhiteSpace(v) && !v.Contains("=====") && !v.Contains(" -")))
             {
                 if (IsCanceled) return false;
-                if (ip == null)
+                if (minerName == null)
                 {
                     if (item.Right("矿工号(Worker ID) :", out string trimValue))
                     {
-                        ip = trimValue.Trim();
-                        if (ip != "")
+                        minerName = trimValue.Trim();
+                        if (minerName != "")
                         {
-                            miner.Name = ip;
+                            miner.Name = minerName;
                         }
                     }
                 }
@@ -648,13 +647,13 @@ namespace sellavio
                     }
                 }
             }
-            if (ip == null)
+            if (minerName == null)
             {
                 Send("cat /etc/miner-profile", 3000);
-                ip = LastStr.Mid("_id:", "\r\n\x1b");
-                if (ip != "")
+                minerName = LastStr.Mid("_id:", "\r\n\x1b");
+                if (minerName != "")
                 {
-                    miner.Name = ip;
+                    miner.Name = minerName;
                 }
             }
             return true;
@@ -667,9 +666,9 @@ namespace sellavio
         {
             if (IsCanceled) return false;
             if (miner == null) return true;
-            string ip = null;
-            string sysVersion = null;
             string minerName = null;
+            string sysVersion = null;
+            string ip = null;
             foreach (var item in LastStr.Split('\r', '\n')
                 .Where(v => !string.IsNullOrWhiteSpace(v) && v.StartsWith("\x1B[1;3")))
             {
@@ -685,22 +684,22 @@ namespace sellavio
                         }
                     }
                 }
-                else if (ip == null)
+                else if (minerName == null)
                 {
                     if (item.Contains(" · ID ") && item.Split("\x1B[1;36m", "\x1B[0m ", out string startStr, out string trimValue, out string endStr))
                     {
-                        ip = trimValue.Trim();
-                        if (ip != "")
+                        minerName = trimValue.Trim();
+                        if (minerName != "")
                         {
-                            miner.Name = ip;
+                            miner.Name = minerName;
                         }
                     }
                 }
-                else if (minerName == null)
+                else if (ip == null)
                 {
                     if (item.Contains(" ip \x1B[") && item.Split(" ip \x1B[1;37m", "\x1B[0m ", out string startStr, out string trimValue, out string endStr))
                     {
-                        minerName = trimValue.Trim();
+                        ip = trimValue.Trim();
                     }
                 }
             }
@@ -894,10 +893,10 @@ namespace sellavio
                     if (ifExistReName)
                     {
                         int i = 2;
-                        string a = PathHelper.GetFileExtension(remotePath);
+                        string extension = PathHelper.GetFileExtension(remotePath);
                         while (sftpClient.Exists(newRemotePath))
                         {
-                            newRemotePath = PathHelper.ChangeFileExtension(remotePath, (i++).ToString() + a);
+                            newRemotePath = PathHelper.ChangeFileExtension(remotePath, (i++).ToString() + extension);
                         }
                     }
                     if (IsCanceled) return "已取消。";
@@ -1068,15 +1067,15 @@ namespace sellavio
                 {
                     try
                     {
-                        string backupRemoteFile2 = string.Format("/tmp/{0}.rom", i);
+                        string backupRemoteFile = string.Format("/tmp/{0}.rom", i);
                         if (Send(string.Format("amdvbflash -s {0} {1} {2}",
-                            i, backupRemoteFile2, StringHelper.Equals(mName, StringMatchs.Starts, "5500", "5600", "5700") ? "80000" : "40000"), 30000, " bytes saved, ") >= 0)
+                            i, backupRemoteFile, StringHelper.Equals(mName, StringMatchs.Starts, "5500", "5600", "5700") ? "80000" : "40000"), 30000, " bytes saved, ") >= 0)
                         {
                             if (!Directory.Exists(vBiosBackupsDir))
                             {
                                 Directory.CreateDirectory(vBiosBackupsDir);
                             }
-                            string dStr = SftpDownloadFile(backupRemoteFile2, bakLocalFile);
+                            string dStr = SftpDownloadFile(backupRemoteFile, bakLocalFile);
                             if (dStr == null)
                             {
                                 result = true;
