@@ -45,7 +45,7 @@ namespace sellavio.Tools
         {
             // 查找重复矿机名称
             List<int> checkedList = new List<int>();
-            List<int> findedList = new List<int>();
+            List<int> foundList = new List<int>();
             var items = Main.MinerListView.Items;
             Main.MinerListView.BeginUpdate();
 
@@ -54,40 +54,40 @@ namespace sellavio.Tools
             // counted twice. Example: A, B, A, A selects indexes 0, 2 and 3, and the count is 3.
             for (int x = 0; x < items.Count; x++)
             {
-                if (findedList.Contains(x))
+                if (foundList.Contains(x))
                     continue;
 
                 checkedList.Clear();
-                var b = false;
+                var hasDuplicate = false;
                 for (int y = x + 1; y < items.Count; y++)
                 {
-                    if (findedList.Contains(y))
+                    if (foundList.Contains(y))
                         continue;
 
                     if (items[x].Text == items[y].Text)
                     {
-                        b = true;
+                        hasDuplicate = true;
                         items[y].Selected = true;
                         checkedList.Add(y);
                     }
                 }
                 // An item with no match is deselected here.
-                if (items[x].Selected != b) items[x].Selected = b;
-                if (b)
+                if (items[x].Selected != hasDuplicate) items[x].Selected = hasDuplicate;
+                if (hasDuplicate)
                 {
-                    findedList.Add(x);
-                    findedList.AddRange(checkedList);
+                    foundList.Add(x);
+                    foundList.AddRange(checkedList);
                 }
             }
 
             Main.MinerListView.EndUpdate();
-            MessageBox.Show($"查找到重复项: {findedList.Count}");
+            MessageBox.Show($"查找到重复项: {foundList.Count}");
             this.Close();
         }
 
         private void PoolOfflineButton_Click(object sender, EventArgs e)
         {
-            // Execl文件
+            // Excel文件
             OpenFileDialog fileOpenDialog = new OpenFileDialog();
             fileOpenDialog.Filter = "Excel(*.csv;*.xls;*.xlsx)|*.csv;*.xls;*.xlsx";
             fileOpenDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -100,11 +100,11 @@ namespace sellavio.Tools
                 file = fileOpenDialog.FileName;
             }
 
-            // 读取Execl文件
+            // 读取Excel文件
             var onlineMiners = new List<string>();
             // The fallback encoding is used when the file declares none, which matters for CSV
             // files.
-            var result = new ExcelReaderConfiguration()
+            var config = new ExcelReaderConfiguration()
             {
                 FallbackEncoding = Encoding.Default,
             };
@@ -114,8 +114,8 @@ namespace sellavio.Tools
                 // it open.
                 using (var stream = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 using (var reader = PathHelper.GetFileExtension(file) == ".csv"
-                    ? ExcelReaderFactory.CreateCsvReader(stream, result)
-                    : ExcelReaderFactory.CreateReader(stream, result))
+                    ? ExcelReaderFactory.CreateCsvReader(stream, config)
+                    : ExcelReaderFactory.CreateReader(stream, config))
                 {
                     while (reader.Read())
                     {
