@@ -534,20 +534,19 @@ namespace sellavio
 
         /// <summary>
         /// Any earlier session is killed and disposed first, so a rig holds at most one session.
-        /// The log goes under log\yyyyMMdd\putty, named by rig and time. The hh format is the
-        /// 12-hour clock, so morning and evening logs can share a time.
+        /// The log goes under log\yyyyMMdd\putty, named by rig and time.
         /// </summary>
         public bool StartPutty(CancellationTokenSource source, bool showMiner)
         {
             Ssh?.Kill();
             Ssh?.Dispose();
 
-            var dic = string.Format(@"log\{0:yyyyMMdd}\putty", DateTime.Now);
-            if (!Directory.Exists(dic))
+            var logDir = string.Format(@"log\{0:yyyyMMdd}\putty", DateTime.Now);
+            if (!Directory.Exists(logDir))
             {
-                Directory.CreateDirectory(dic);
+                Directory.CreateDirectory(logDir);
             }
-            Ssh = new SshInfo(this, source) { PuttyLogPath = string.Format(@"{0}\{1}-{2:HHmmss}.log", dic, ToString(), DateTime.Now) };
+            Ssh = new SshInfo(this, source) { PuttyLogPath = string.Format(@"{0}\{1}-{2:HHmmss}.log", logDir, ToString(), DateTime.Now) };
             if (Ssh.StartPutty(showMiner))
             {
                 return true;
