@@ -111,24 +111,24 @@ namespace Bribevan
             info.IncludeTrailingDirectorySeparatorChar();
             // Each pattern is listed separately, so a file that matches two patterns is reported
             // twice.
-            foreach (var fm in FilePatterns)
+            foreach (var pattern in FilePatterns)
             {
                 if (IsCanceled) return;
                 // Files are listed only when an EveryFile handler is attached. If TryHelper.Func
                 // reports failure, this folder's files are skipped and its subfolders are still
                 // walked.
-                if (EveryFile != null && TryHelper.Func(Directory.EnumerateFiles, info.FullPath, fm, out var to))
+                if (EveryFile != null && TryHelper.Func(Directory.EnumerateFiles, info.FullPath, pattern, out var files))
                 {
-                    foreach (EnumDirectoryEventArgs i in to.Select(s => new { s = s, subFile = info.Sub(s) }).Select(a => a.subFile))
+                    foreach (EnumDirectoryEventArgs file in files.Select(s => info.Sub(s)))
                     {
                         if (IsCanceled) return;
                         // Only the file name is compared. The fixed Windows list always applies on
                         // top of the caller's list.
-                        if (!StringHelper.Equals(i.Name, StringMatchs.IgnoreCaseEmptyContains, ExcludeFiles)//先简单API过滤一次
-                            && !StringHelper.Equals(i.Name, StringMatchs.IgnoreCaseEmptyContains, FixedExcludeFiles)
+                        if (!StringHelper.Equals(file.Name, StringMatchs.IgnoreCaseEmptyContains, ExcludeFiles)//先简单API过滤一次
+                            && !StringHelper.Equals(file.Name, StringMatchs.IgnoreCaseEmptyContains, FixedExcludeFiles)
                         )
                         {
-                            string exten = sellavio.PathHelper.GetFileExtension(i.Name);
+                            string exten = sellavio.PathHelper.GetFileExtension(file.Name);
                             if (!StringHelper.Equals(exten, StringMatchs.IgnoreCaseEmpty, ExcludeExtensions))
                             {
                                 // An unset or empty include list lets every extension through.
@@ -142,11 +142,11 @@ namespace Bribevan
                                     {
                                         // In Multi mode handlers run on attached child tasks, so
                                         // EveryFile may be raised concurrently and in any order.
-                                        Task.Factory.StartNew(() => OnEveryFile(i), Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
+                                        Task.Factory.StartNew(() => OnEveryFile(file), Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
                                     }
                                     else
                                     {
-                                        OnEveryFile(i);
+                                        OnEveryFile(file);
                                     }
                                 }
                             }
@@ -159,21 +159,21 @@ namespace Bribevan
             if (DirectoryLevel < 0 || info.Level < DirectoryLevel)
             {
                 if (IsCanceled) return;
-                if (TryHelper.Func(Directory.EnumerateDirectories, info.FullPath, out var from))
+                if (TryHelper.Func(Directory.EnumerateDirectories, info.FullPath, out var dirs))
                 {
-                    foreach (EnumDirectoryEventArgs a in from.Select(s => new { s = s, subdir = info.Sub(s) }).Select(a => a.subdir))
+                    foreach (EnumDirectoryEventArgs subdir in dirs.Select(s => info.Sub(s)))
                     {
                         if (IsCanceled) return;
-                        if (!StringHelper.Equals(a.Name, StringMatchs.IgnoreCaseEmptyContains, ExcludeDirectorys)
-                            && !StringHelper.Equals(a.Name, StringMatchs.IgnoreCaseEmptyContains, FixedExcludeDirectorys))
+                        if (!StringHelper.Equals(subdir.Name, StringMatchs.IgnoreCaseEmptyContains, ExcludeDirectorys)
+                            && !StringHelper.Equals(subdir.Name, StringMatchs.IgnoreCaseEmptyContains, FixedExcludeDirectorys))
                         {
                             if (ThreadMode == EnumDirectoryThreadMode.Multi)
                             {
-                                Task.Factory.StartNew(EmunDir, a, Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
+                                Task.Factory.StartNew(EmunDir, subdir, Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
                             }
                             else
                             {
-                                EmunDir(a);
+                                EmunDir(subdir);
                             }
                         }
                     }
