@@ -96,9 +96,9 @@ namespace Bribevan
         /// 从指定的目录开始，陆续查找所有的子目录
         /// </summary>
         /// <param name="args"></param>
-        protected void EmunDir(object args)
+        protected void EnumDir(object args)
         {
-            EnumDirectoryEventArgs info = EnumDirectoryEventArgs.Form(args);
+            EnumDirectoryEventArgs info = EnumDirectoryEventArgs.From(args);
             OnEveryDirectory(info);
             // Setting Cancel here cancels the shared token, which stops the whole walk and not
             // just this folder's subtree.
@@ -169,11 +169,11 @@ namespace Bribevan
                         {
                             if (ThreadMode == EnumDirectoryThreadMode.Multi)
                             {
-                                Task.Factory.StartNew(EmunDir, subdir, Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
+                                Task.Factory.StartNew(EnumDir, subdir, Cancellation.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
                             }
                             else
                             {
-                                EmunDir(subdir);
+                                EnumDir(subdir);
                             }
                         }
                     }
@@ -183,7 +183,7 @@ namespace Bribevan
         protected virtual void Main(object dir)
         {
             OnEnumStart(EventArgs.Empty);
-            EmunDir(dir);
+            EnumDir(dir);
         }
 
         public int DirectoryLevel { get; set; } = -1;

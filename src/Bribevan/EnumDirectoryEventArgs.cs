@@ -12,7 +12,7 @@ namespace Bribevan {
     /// </summary>
     public class EnumDirectoryEventArgs
         : EventArgs {
-        public static EnumDirectoryEventArgs Form(object obj) {
+        public static EnumDirectoryEventArgs From(object obj) {
             // A plain string is treated as the root at level 0; any other type throws.
             return obj is EnumDirectoryEventArgs args ? args : (obj is string path ? new EnumDirectoryEventArgs(path, path, null, 0) : throw new ArgumentException(nameof(obj)));
         }
