@@ -16,7 +16,7 @@ namespace Bribevan {
         /// 根据低字word和高字word组成一个新的dword。
         /// </summary>
         public static uint MakeDword(ushort loWord, ushort hiWord) {
-            return ((uint)hiWord << 16) | (uint)(loWord);
+            return ((uint)hiWord << 16) | loWord;
         }
 
         /// <summary>

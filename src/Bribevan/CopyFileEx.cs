@@ -58,7 +58,7 @@ namespace Bribevan
             /// Reason 0 is ChunkFinished; a stream switch callback never counts as completion even
             /// when all bytes are done.
             /// </summary>
-            public bool IsCompleted => Reason == 0 && TotalBytesTransferred == TotalFileSize;
+            public bool IsCompleted => Reason == ProgressReason.ChunkFinished && TotalBytesTransferred == TotalFileSize;
 
             public string Source { get; }
 
@@ -182,7 +182,7 @@ namespace Bribevan
             // The first chunk callback fixes the chunk size for the whole component, and it is
             // copied to the static ProgressEventArgs.ProgressBytes, so every instance's
             // SpeedBySeconds uses the last size captured by any instance.
-            if (ProgressBytes == 0 && (uint)dwCallbackReason == 0)
+            if (ProgressBytes == 0 && dwCallbackReason == ProgressReason.ChunkFinished)
             {
                 ProgressBytes = TotalBytesTransferred;
                 ProgressEventArgs.ProgressBytes = ProgressBytes;
