@@ -193,7 +193,7 @@ namespace Bribevan
             // With a blank path the file sits next to the executable with an .ini extension, e.g.
             // C:\app\tool.exe gives C:\app\tool.ini.
             FilePath = !string.IsNullOrWhiteSpace(iniPath)
-                     ? (FilePath = System.IO.Path.GetFullPath(iniPath))
+                     ? System.IO.Path.GetFullPath(iniPath)
                      : System.IO.Path.ChangeExtension(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName, ".ini");
         }
 
@@ -219,23 +219,23 @@ namespace Bribevan
         {
             // Accepted values are true/false, any integer (non-zero means true), and text
             // beginning with 开 or 关. A missing key reads as empty and yields Default.
-            string tmp = this.Read(section, key, string.Empty).Trim();
+            string text = this.Read(section, key, string.Empty).Trim();
             bool val;
-            if (bool.TryParse(tmp, out val))
+            if (bool.TryParse(text, out val))
             {
                 return val;
             }
-            int tmp2;
-            if (int.TryParse(tmp, out tmp2))
+            int number;
+            if (int.TryParse(text, out number))
             {
-                return tmp2 != 0;
+                return number != 0;
             }
 
-            if (tmp.StartsWith("开"))
+            if (text.StartsWith("开"))
             {
                 return true;
             }
-            else if (tmp.StartsWith("关"))
+            else if (text.StartsWith("关"))
             {
                 return false;
             }

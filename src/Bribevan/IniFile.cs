@@ -57,11 +57,9 @@ namespace Bribevan
             System.Random random = new System.Random();
             var builder = new StringBuilder();
             const string Str = @"0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            int Length = Str.Length;
             for (int index = 0; index < 60; index++)
             {
-                var s = Str[random.Next(Length)];
-                builder.Append(s);
+                builder.Append(Str[random.Next(Str.Length)]);
             }
             // This is a 60-character random alphanumeric sentinel, sent as the API default so a
             // missing key can be told from an empty one.
@@ -88,8 +86,8 @@ namespace Bribevan
                 return false;
             }
 
-            const int Length = 0X1FFFFFFF;
-            var buffer = new byte[Length];
+            const int BufferSize = 0X1FFFFFFF;
+            var buffer = new byte[BufferSize];
             // A null Default is replaced by the sentinel. Getting the sentinel back means the key
             // or section is absent.
             int length = GetPrivateProfileString(section, key, Default ?? _randomStr, buffer, -1, FilePath);
