@@ -78,10 +78,10 @@ namespace Bribevan {
 
             // Uses memory order for both addresses; AND works the same on either byte order, so no
             // reversal is needed when only equality is tested.
-            ip1.GetNetwork(mask, false, out uint _, out uint at, out uint network);
+            ip1.GetNetwork(mask, false, out uint _, out uint nMask, out uint network);
 
             // 求得ip2的网络地址。
-            uint net2 = ip2.ToInt32() & at;
+            uint net2 = ip2.ToInt32() & nMask;
 
             // 如果网络地址相同，那么出自同一网络。
             return (network == net2);
@@ -226,8 +226,8 @@ namespace Bribevan {
                 return ip;
 
             // 广播地址(IP地址规则成功位 全1为广播地址) 采用亦或运算：相同为0 不同为1
-            ip.GetNetwork(mask, false, out uint _, out uint at, out uint network);
-            return new IPAddress(~(network ^ at));
+            ip.GetNetwork(mask, false, out uint _, out uint nMask, out uint network);
+            return new IPAddress(~(network ^ nMask));
         }
 
         /// <summary>

@@ -59,10 +59,10 @@ namespace Bribevan
                 // create a new Log on every call and share no lock.
                 lock (this)
                 {
-                    string path = System.IO.Path.GetDirectoryName(Path);
-                    if (!string.IsNullOrEmpty(path) && !Directory.Exists(path))
+                    string dirname = System.IO.Path.GetDirectoryName(Path);
+                    if (!string.IsNullOrEmpty(dirname) && !Directory.Exists(dirname))
                     {
-                        Directory.CreateDirectory(path);
+                        Directory.CreateDirectory(dirname);
                     }
                     // The file is reopened in append mode for every line. StreamWriter's default
                     // encoding here is UTF-8 without a BOM.

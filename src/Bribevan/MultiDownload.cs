@@ -239,7 +239,7 @@ namespace Bribevan {
                     long average = FileSize / infos.Count;
                     // The remainder is spread one extra byte per range from the first range onward,
                     // e.g. 10 bytes over 3 ranges gives 4, 3, 3.
-                    long extension = FileSize % infos.Count;
+                    long remainder = FileSize % infos.Count;
                     long position = 0;
 
                     Action<Task<Info>> onThreadCompleted = null;
@@ -320,9 +320,9 @@ namespace Bribevan {
                         // The range length is cast to int, which limits each initial range to
                         // int.MaxValue bytes.
                         int length = unchecked((int) average);
-                        if(extension > 0) {
+                        if(remainder > 0) {
                             ++length;
-                            --extension;
+                            --remainder;
                         }
 
                         infos[i].DownloadAsync(position, length).ContinueWith(onThreadCompleted);
