@@ -1197,8 +1197,8 @@ namespace sellavio.Tools
                                             core -= 25;
                                             mem = 500;
                                             // Once the core would fall below 1000, the GPU is left
-                                            // at its saved settings and only named in noHashLabel. It does
-                                            // not count toward loweredCount.
+                                            // at its saved settings and only named in noHashLabel. It
+                                            // does not count toward loweredCount.
                                             if (core < 1000)
                                             {
                                                 noHashLabel += $"GPU{i}无算力,";
@@ -1210,8 +1210,8 @@ namespace sellavio.Tools
                                         loweredCount++;
                                     }
                                 }
-                                // A loweredCount of zero means every zero-hashrate GPU is already at the
-                                // floor. The rig then gets a label listing them, such as
+                                // A loweredCount of zero means every zero-hashrate GPU is already at
+                                // the floor. The rig then gets a label listing them, such as
                                 // "GPU1无算力,GPU3无算力", and is not rebooted.
                                 if (loweredCount > 0)
                                 {
